@@ -1,0 +1,12 @@
+namespace TDGUI
+{
+    /// <summary>
+    /// Holds no state or behavior yet.
+    /// </summary>
+    public class UIList
+    {
+        public UIList()
+        {
+        }
+    }
+}
