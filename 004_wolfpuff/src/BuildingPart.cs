@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TDMaths;
 using TDCore;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 using wolfpuff.Physics;
 
 namespace wolfpuff
@@ -251,11 +251,11 @@ namespace wolfpuff
                 world_.RemoveEntity(this);
                 // A destroyed part either shows its score or hands its bonus puff to the wolf with
                 // an icon; never both.
-                if (this.BonusPuff == PuffType.NONE)
+                if (this.BonusPuff == PuffType.NORMAL)
                 {
                     world_.AddTextRiser(new Vector3(Position.X, Position.Y, 0), string.Format("{0}", score));
                 }
-                else if (this.BonusPuff != PuffType.NONE)
+                else if (this.BonusPuff != PuffType.NORMAL)
                 {
                     world_.Wolf.BonusPuffs.Add(this.BonusPuff);
                     switch (this.BonusPuff)

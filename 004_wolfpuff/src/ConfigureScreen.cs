@@ -65,12 +65,12 @@ namespace wolfpuff
 
             ToolKit.Graphics.DrawText("Configuring the game for your phone...", Color.White, FontManager.Instance.TextFont,
                 400,
-                -(int)(FontManager.Instance.TextFont.Height * 1.1f) + 240, FontAlignment.CenterXAlign);
+                -(int)(FontManager.Instance.TextFont.Height * 1.1f) + 240, FontAlignment.Center);
 
             ToolKit.Graphics.DrawText("Completed: " + (int)(100f - (float)timeToUpdate_ / NumberOfFrameToTest * 100f) + "%"
                 , Color.White, FontManager.Instance.TextFont,
                 400,
-                (int)(FontManager.Instance.TextFont.Height * 1.1f) + 240, FontAlignment.CenterXAlign);
+                (int)(FontManager.Instance.TextFont.Height * 1.1f) + 240, FontAlignment.Center);
         }
 
     }

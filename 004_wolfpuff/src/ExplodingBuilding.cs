@@ -62,7 +62,7 @@ namespace wolfpuff
         /// <param name="y">Centre of explosion y</param>
         /// <param name="world">World</param>
         public ExplodingBuilding(BuildingPart originalBuildingPart, float x,
-                                 float y, World world) : base(world)
+                                 float y, World world) : base(world, null)
         {
             // Create a list of fragments
             fragmentCount_ = (int)(originalBuildingPart.PhysicsBody.GetMass() /

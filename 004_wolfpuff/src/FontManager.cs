@@ -1,6 +1,6 @@
 using System;
 using TDCore;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 
 namespace wolfpuff {
 	class FontManager {

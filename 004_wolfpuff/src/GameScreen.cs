@@ -27,6 +27,7 @@ namespace wolfpuff
         {
             Blow,
             Tap,
+            Keyboard,
         }
 
         float totalIntervalMouseMoveDist = 0;
@@ -399,7 +400,7 @@ namespace wolfpuff
             int addedLife = 5000;
             foreach (string str in World.Story)
             {
-                TextRiser txtRiser = textRiserManager_.AddText(
+                TextRise txtRiser = textRiserManager_.AddText(
                     new Vector3(screenMidWidth, y), str, FontAlignment.Center);
                 txtRiser.Life = addedLife;
                 y += 40;
@@ -666,7 +667,7 @@ namespace wolfpuff
             #region Check win/lose condition
             if (!gameEnded)
             {
-                if (world_.ObjectiveCheck(out playerWin))
+                if (world_.ObjectiveCheck(ref playerWin))
                 {
                     gameEnded = true;
                     if (playerWin)
@@ -795,7 +796,7 @@ namespace wolfpuff
                 }
 
                 WinScreen.Instance.UpdateLevelStats(CurrentFileName, 
-                    world_.Score, HighScore, isHighScore, isLastLevel, meatEarned_);
+                    world_.Score, HighScore, isHighScore, CtrlMode == ControlMode.Blow, meatEarned_);
                 WolfGameApplication.Instance.AddScreen(WinScreen.Instance);
             }
             else
@@ -847,7 +848,7 @@ namespace wolfpuff
             {
                 int bonus = 100000;
                 world_.Score += bonus;
-                TextRiser riser =
+                TextRise riser =
                     textRiserManager_.AddText(new Vector3(x, y),
                     "Impossible!!! +" + bonus, FontAlignment.Center);
                 y -= 40;
@@ -856,7 +857,7 @@ namespace wolfpuff
             {
                 int bonus = 20000;
                 world_.Score += bonus;
-                TextRiser riser =
+                TextRise riser =
                     textRiserManager_.AddText(new Vector3(x, y),
                     "Perfect!!! +" + bonus, FontAlignment.Center);
                 y -= 40;
@@ -866,7 +867,7 @@ namespace wolfpuff
             {
                 int bonus = 10000;
                 world_.Score += bonus;
-                TextRiser riser =
+                TextRise riser =
                     textRiserManager_.AddText(new Vector3(x, y),
                     "Total Destruction! +" + bonus, FontAlignment.Center);
                 y -= 40;
@@ -877,7 +878,7 @@ namespace wolfpuff
                 // Each unused breath is worth 10000: two breaths left gives +20000.
                 int bonus = world_.Wolf.BreathLeft * 10000;
                 world_.Score += bonus;
-                TextRiser riser =
+                TextRise riser =
                     textRiserManager_.AddText(new Vector3(x, y),
                     "Breath Left Bonus +" + bonus, FontAlignment.Center);
                 y -= 40;

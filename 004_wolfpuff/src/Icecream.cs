@@ -1,6 +1,6 @@
 using wolfpuff.Physics;
 using TDMaths;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 using TDCore;
 
 namespace wolfpuff {

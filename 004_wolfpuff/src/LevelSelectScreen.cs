@@ -7,7 +7,7 @@ using TDMaths;
 using TDCore;
 using TDGUI;
 using System.Text.RegularExpressions;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 
 namespace wolfpuff
 {
@@ -289,7 +289,7 @@ namespace wolfpuff
             }
 
             Graphics.DrawText(CurrentPage.Title, yellow,
-                    FontManager.Instance.NumberFont, 400, 5, FontAlignment.Centre);
+                    FontManager.Instance.NumberFont, 400, 5, FontAlignment.Center);
         }
 
         void UpdateUI()

@@ -1,5 +1,6 @@
 using System;
 using TDCore;
+using static TDCore.ToolKit;
 using TDMaths;
 
 namespace wolfpuff {

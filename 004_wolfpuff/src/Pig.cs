@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TDMaths;
 using TDCore;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 using wolfpuff.Physics;
 
 namespace wolfpuff

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using TDCore;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 using TDWM6;
 using Microsoft.Win32;
 using System.Security.Cryptography;

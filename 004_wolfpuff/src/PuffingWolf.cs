@@ -5,12 +5,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
-using TD;
 using TDCore;
 using TDGUI;
-using TDCore.Diagnostics;
 using TDMaths;
-using wolfpuff.p2;
 
 using System.Threading;
 

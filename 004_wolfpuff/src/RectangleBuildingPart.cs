@@ -1,7 +1,7 @@
 using TDMaths;
 using TDCore;
 using wolfpuff.Physics;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 
 namespace wolfpuff
 {

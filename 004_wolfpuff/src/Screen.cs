@@ -1,7 +1,7 @@
 using System;
 
 using TDCore;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 using TDWM6;
 using TDGUI;
 using TDMaths;

@@ -18,7 +18,7 @@ namespace wolfpuff
 		public Font Font;
 		public float RiseSpeed;
 		private World world_;
-		public FontAlignment alignment = FontAlignment.Centered;
+		public FontAlignment alignment = FontAlignment.Center;
 
 
 		public TextRise (World world)

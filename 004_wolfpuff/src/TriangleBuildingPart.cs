@@ -1,6 +1,5 @@
 using TDMaths;
 using TDCore;
-using TD;
 
 namespace wolfpuff 
 {

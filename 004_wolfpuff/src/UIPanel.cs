@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TDCore;
 using TDGUI;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 using TDMaths;
 
 namespace wolfpuff

@@ -2,7 +2,7 @@ using System;
 using TDMaths;
 using TDCore;
 using TDGUI;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 
 namespace wolfpuff {
     class WinScreen : OverlayMenuScreen {

@@ -1,7 +1,7 @@
 using TDCore;
 using System;
 using TDMaths;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 
 namespace wolfpuff {
     class WindSuck {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TDCore;
+using static TDCore.ToolKit;
 using TDMaths;
 namespace wolfpuff
 {

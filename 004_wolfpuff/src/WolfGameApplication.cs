@@ -1,7 +1,7 @@
 using System;
 using TDWM6;
 using TDCore;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 using TDGUI;
 
 namespace wolfpuff
@@ -64,7 +64,7 @@ namespace wolfpuff
                 {
                     AudioManager.PlayBGMusic(AudioManager.lastPlayingBGmusic);
                 }
-                if (GameScreen.Instance.CtrlMode == GameScreen.ControlerMode.BRETH)
+                if (GameScreen.Instance.CtrlMode == GameScreen.ControlMode.Blow)
                 {
                     GameScreen.Instance.StartRecording();
                 }
@@ -77,7 +77,7 @@ namespace wolfpuff
             AudioManager.StopBGMusic();
             // Recording in breath mode stops when the app is in the background and restarts in
             // OnActivated.
-            if (GameScreen.Instance.CtrlMode == GameScreen.ControlerMode.BRETH)
+            if (GameScreen.Instance.CtrlMode == GameScreen.ControlMode.Blow)
             {
                 GameScreen.Instance.StopRecording();
             }

@@ -832,7 +832,7 @@ namespace wolfpuff
                     // Breath grows in proportion to blow strength; at strength 1 it fills half of
                     // MAX_BREATH_STORAGE per second, and 1.5 times faster on keyboard control.
                     float breath = (float)(blowStrength_ * wolf_.MAX_BREATH_STORAGE * 0.5f * timeElapsed.TotalSeconds);
-                    if (GameScreen.Instance.CtrlMode == CtrlMode.Keyboard)
+                    if (GameScreen.Instance.CtrlMode == GameScreen.ControlMode.Keyboard)
                     {
                         breath *= 1.5f;
                     }
@@ -846,7 +846,7 @@ namespace wolfpuff
                         WolfBlow();
                     }
                 }
-                else if(wolf_.State == Wolf.WolfState.STANDING)
+                else if(wolf_.State == Wolf.WolfState.BLOWING)
                 {
                     // The exact comparison to zero only matches if BreathStored clamps at zero.
                     wolf_.BreathStored -= (wolf_.MAX_BREATH_STORAGE * (float)timeElapsed.TotalSeconds);

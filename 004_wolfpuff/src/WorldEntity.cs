@@ -1,7 +1,7 @@
 using System;
 using TDMaths;
 using TDCore;
-using TDCore.ToolKit;
+using static TDCore.ToolKit;
 using wolfpuff.Physics;
 
 namespace wolfpuff

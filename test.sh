@@ -1,0 +1,8 @@
+#!/usr/bin/env bash
+# Builds the program, its stand-ins and the tests, then runs the tests under Mono in a virtual display.
+set -eu
+cd "$(dirname "$0")"
+dotnet build Wolfpuff.Tests -nologo -v q
+export MONO_IOMAP=all
+xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+	Wolfpuff.Tests/bin/Debug/net48/Wolfpuff.Tests.dll -noshadow -parallel none "$@"
