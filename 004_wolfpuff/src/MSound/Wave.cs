@@ -41,6 +41,7 @@ public class Wave
     /// <summary>
     /// Format fields read from fixed byte offsets in a canonical WAV file header.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public class WAVEFORMATEX
     {
         protected const int WF_OFFSET_FORMATTAG		= 20;
@@ -102,6 +103,7 @@ public class Wave
     /// <summary>
     /// Owns the unmanaged block at lpData; Dispose releases it.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public class WAVEHDR : IDisposable
     {
         public const int WHDR_DONE = 0x00000001;  // done bit
