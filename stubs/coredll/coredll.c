@@ -35,7 +35,7 @@
 #define WHDR_PREPARED 0x02
 #define WHDR_INQUEUE 0x10
 
-/* ---- named mutex: a lock file under /tmp held with flock while the process runs ---- */
+/* ---- named mutex: a lock file under $TMPDIR (or /tmp) held with flock while the process runs ---- */
 
 #define MUTEX_MAGIC 0x4D555458u /* "MUTX" */
 
@@ -48,9 +48,10 @@ typedef struct {
 void *CreateMutex(void *attributes, int initialOwner, const char *name)
 {
 	char path[512];
+	const char *dir = getenv("TMPDIR") ? getenv("TMPDIR") : "/tmp";
 	mutex_handle *m = calloc(1, sizeof *m);
-	int i, n = snprintf(path, sizeof path, "/tmp/coredll-mutex-%s.lock", name ? name : "");
-	for (i = (int)strlen("/tmp/"); i < n && path[i]; i++)
+	int i, n = snprintf(path, sizeof path, "%s/coredll-mutex-%s.lock", dir, name ? name : "");
+	for (i = (int)strlen(dir) + 1; i < n && path[i]; i++)
 		if (path[i] == '/')
 			path[i] = '_';
 	m->magic = MUTEX_MAGIC;
