@@ -25,8 +25,10 @@ namespace TDCore
 		public abstract float ScaleX { get; }
 
 		/// <summary>
-		/// Draws the source rectangle (sx, sy, sw, sh in texture pixels) into the destination
-		/// rectangle, tinted, rotated about center, flipped, and scaled by scale about center.
+		/// Draws the source rectangle (sx, sy, sw, sh in texture pixels), tinted and flipped. With
+		/// no rotation and no center it is stretched into the destination rectangle; otherwise it
+		/// keeps its own size times scale, centred on the destination's corner plus center, and
+		/// turns there.
 		/// </summary>
 		public abstract void DrawTexture(Texture t, float dx, float dy, float dw, float dh, float sx, float sy, float sw, float sh, Color tint, float rotation, Vector2 center, FlipFx flip, float scale);
 
