@@ -12,6 +12,7 @@ namespace TDCore
 		protected List<ScreenBase> screens_ = new List<ScreenBase>();
 		private List<ScreenBase> initialized_ = new List<ScreenBase>();
 		private bool hasTerminated_;
+		private ScreenBase pressedScreen_;
 
 		/// <summary>
 		/// The folder of the program, where its content and save files are.
@@ -126,7 +127,7 @@ namespace TDCore
 
 		public virtual bool OnMouseDown(MouseEventArgs e)
 		{
-			ScreenBase top = TopScreen;
+			ScreenBase top = pressedScreen_ = TopScreen;
 			return top != null && top.OnMouseDown(e);
 		}
 
@@ -142,10 +143,14 @@ namespace TDCore
 			return top != null && top.OnMouseMove(e);
 		}
 
+		/// <summary>
+		/// A click goes to the top screen only if it also took the press: a screen that the press
+		/// or release opened does not take the click of the tap that opened it.
+		/// </summary>
 		public virtual bool OnMouseClick(MouseEventArgs e)
 		{
 			ScreenBase top = TopScreen;
-			return top != null && top.OnMouseClick(e);
+			return top != null && top == pressedScreen_ && top.OnMouseClick(e);
 		}
 
 		public virtual bool OnMouseDoubleClick(MouseEventArgs e)

@@ -135,11 +135,13 @@ b2Body *CreateCircleBody(World *w, float x, float y, float radius, float density
 	return CreateBody(w, x, y, 0.0f, shape, density, 0.3f);
 }
 
-// Stable when no enabled dynamic body is awake.
+// Stable when no enabled dynamic body is awake and moving: a circle left rolling on flat ground
+// (Box2D has no rolling resistance) creeps on for ever under 1 pixel a second and never sleeps.
 int IsStable(World *w)
 {
 	for (b2Body *b = w->world.GetBodyList(); b; b = b->GetNext())
-		if (b->GetType() == b2_dynamicBody && b->IsEnabled() && b->IsAwake())
+		if (b->GetType() == b2_dynamicBody && b->IsEnabled() && b->IsAwake()
+			&& (b->GetLinearVelocity().Length() * SCALE > 1.0f || std::fabs(b->GetAngularVelocity()) > 0.05f))
 			return 0;
 	return 1;
 }
