@@ -175,6 +175,22 @@ namespace Wolfpuff.Tests
 		}
 
 		[Fact]
+		public void TheWindCarriesAPuffAlong()
+		{
+			float[] x = new float[2];
+			string[] levels = { "01_Meadow/01.lvl", "02_Hills/01.lvl" };
+			for (int i = 0; i < 2; i++)
+			{
+				var world = new World(levels[i], 0, true);
+				Puff puff = world.CreatePuff(300, 200, new Vector2(0, -300), PuffType.NORMAL);
+				Step(world, 1);
+				x[i] = puff.Position.X;
+			}
+			// The second level blows 30 to the left.
+			Assert.True(x[1] < x[0] - 5, x[0] + " " + x[1]);
+		}
+
+		[Fact]
 		public void PauseTogglesTakeEffectAndAreKeptInTheOptionsAndATapElsewhereResumes()
 		{
 			World world = Play(0, 0);
