@@ -474,9 +474,6 @@ namespace wolfpuff
 			switchBonusBtn.Height = btnHeight;
 			switchBonusBtn.Position = new Vector2(paddingX + 80, paddingY);
 			switchBonusBtn.Click = new MouseEventHandler(this.SwitchBonus);
-			// Double-click is routed to the same handler so that quick repeated taps still count
-			// as single steps.
-			switchBonusBtn.DoubleClick = switchBonusBtn.Click;
 			ui1_.AddElement(switchBonusBtn);
 
 			int textureWidth = ((int)rotateTextureCW.Width);
@@ -487,7 +484,6 @@ namespace wolfpuff
 			rotateBtnCW.Height = textureHeight;
 			rotateBtnCW.Position = new Vector2((float)ToolKit.Graphics.ScreenWidth - textureWidth - paddingX, paddingY);
 			rotateBtnCW.Click = new MouseEventHandler(this.RotateBuildingPartCW);
-			rotateBtnCW.DoubleClick = rotateBtnCW.Click;
 			ui1_.AddElement(rotateBtnCW);
 
 			rotateBtnCCW.AddTexture("base", rotateTextureCCW);
@@ -495,7 +491,6 @@ namespace wolfpuff
 			rotateBtnCCW.Height = textureHeight;
 			rotateBtnCCW.Position = new Vector2((float)ToolKit.Graphics.ScreenWidth - textureWidth - paddingX, paddingY + (btnPadding + textureHeight));
 			rotateBtnCCW.Click = new MouseEventHandler(this.RotateBuildingPartCCW);
-			rotateBtnCCW.DoubleClick = rotateBtnCCW.Click;
 			ui1_.AddElement(rotateBtnCCW);
 
 			switchBuildingTypeBtn.AddTexture("base", switchBuildingTypeTexture);
@@ -508,7 +503,6 @@ namespace wolfpuff
 				SwitchBuildingType();
 				SwitchPigType();
 			};
-			switchBuildingTypeBtn.DoubleClick = switchBuildingTypeBtn.Click;
 			ui1_.AddElement(switchBuildingTypeBtn);
 
 			trashBtn.AddTexture("base", trashTexture);

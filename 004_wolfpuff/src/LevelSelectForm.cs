@@ -31,7 +31,7 @@ namespace wolfpuff
         public LevelSelectForm()
             : base()
         {
-            // Designer-built controls. The list box is filled in OnActivated, not here.
+            // Designer-built controls. The list box is filled in OnVisibleChanged, not here.
             InitializeComponent();
         }
 
@@ -83,14 +83,16 @@ namespace wolfpuff
         }
 
         /// <summary>
-        /// This event is raised when the form is activated.
+        /// This event is raised when the form is shown or hidden.
         /// </summary>
         /// <param name="e">An <see cref="T:System.EventArgs"/> that contains the event data.</param>
-        protected override void OnActivated(EventArgs e)
+        protected override void OnVisibleChanged(EventArgs e)
         {
-            base.OnActivated(e);
+            base.OnVisibleChanged(e);
+            if (!Visible)
+                return;
             
-            // Refreshes on every activation, so files changed while the form was hidden show up,
+            // Refreshes on every showing, so files changed while the form was hidden show up,
             // and the mode can differ each time.
             UpdateFileDisplay();
 
