@@ -3,6 +3,9 @@
 set -eu
 cd "$(dirname "$0")"
 dotnet build Wolfpuff.Tests -nologo -v q
+# the app store stand-in, where the game starts it
+mkdir -p /Windows
+cp stubs/marketplace/bin/Debug/net48/WMMarketplaceFullClient.exe /Windows/
 export MONO_IOMAP=all
 log=$(mktemp)
 set +e

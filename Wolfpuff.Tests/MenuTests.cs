@@ -183,6 +183,20 @@ namespace Wolfpuff.Tests
 		}
 
 		[Fact]
+		public void BuyHidesTheGameStartsTheAppStoreClientAndEndsTheGame()
+		{
+			using (var form = new FormBase(new App(), false, 800, 480))
+			{
+				typeof(ApplicationBase).GetField("hasTerminated_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Game, false);
+				form.Show();
+				Game.SetScreen(BuyNowScreen.Instance);
+				Tap(110, 420);
+				Assert.False(form.Visible);
+				Assert.True(Game.HasTerminated);
+			}
+		}
+
+		[Fact]
 		public void QuitOnTheBuyScreenEndsTheGameAndSavesProgressEncryptedAndOptionsPlain()
 		{
 			using (new FormBase(new App(), false, 800, 480))
