@@ -222,6 +222,7 @@ namespace Wolfpuff.Tests
 			Menu("More", "Reset Options");
 			Assert.False(GameData.Option.GetBool("configure", false));
 			Assert.True(GameData.Option.GetBool("editor", false));
+			GameData.Option.data_.Remove("editor");
 		}
 
 		[Fact]

@@ -74,6 +74,7 @@ namespace Wolfpuff.Tests
 		{
 			using (new FormBase(new App(), false, 800, 480))
 			{
+				GameData.Option.data_.Remove("editor");
 				Game.SetScreen(MainMenuScreen.Instance);
 				Tap(130, 130);
 				Assert.Same(LevelSelectScreen.Instance, Top());
