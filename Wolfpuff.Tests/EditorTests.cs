@@ -25,13 +25,8 @@ namespace Wolfpuff.Tests
 		// The window and its drawing, the sounds and the editor on a new empty level, as the game has them.
 		static EditorTests()
 		{
-			foreach (string id in new[] { "highscore", "meat", "badge" })
-			{
-				try { var loaded = GameData.Instance[id]; }
-				catch (KeyNotFoundException) { GameData.Instance.Load(id, id + ".mgf", true); }
-			}
+			GameSetup.Load();
 			new FormBase(new App(), false, 800, 480);
-			AudioManager.LoadSound();
 			Ed.CurrentFileName = null;
 			WolfGameApplication.Instance.SetScreen(Ed);
 		}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using TDCore;
 using TDWM6;
 using wolfpuff;
@@ -19,12 +18,9 @@ namespace Wolfpuff.Tests
 
 		static readonly WolfGameApplication Game = WolfGameApplication.Instance;
 
-		// The save sets and sounds WolfGameApplication.Init loads (Init itself would load the sets a second time).
 		static MenuTests()
 		{
-			RuntimeHelpers.RunClassConstructor(typeof(SaveDataTests).TypeHandle);
-			if (AudioManager.mediaplayer == null)
-				AudioManager.LoadSound();
+			GameSetup.Load();
 		}
 
 		// A finger on the window at (x, y): down, up and click, as FormBase hands them to the game.

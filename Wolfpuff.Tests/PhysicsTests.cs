@@ -20,7 +20,7 @@ namespace Wolfpuff.Tests
 		// The sounds WolfGameApplication.Init loads: pigs and puffs play them.
 		static PhysicsTests()
 		{
-			AudioManager.LoadSound();
+			GameSetup.Load();
 		}
 
 		// A shipped level made into a World as GameScreen.CreateWorld does, with the window's graphics and loaders.

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using TDCore;
 using TDMaths;
@@ -18,17 +17,11 @@ namespace Wolfpuff.Tests
 
 		static WolfGameApplication Game { get { return WolfGameApplication.Instance; } }
 
-		// Sets ToolKit.Graphics and the loaders as Program does, loads the sets WolfGameApplication.Init
-		// loads (unless a test before has) and the sounds.
+		// Sets ToolKit.Graphics and the loaders as Program does, and loads what WolfGameApplication.Init loads.
 		static PlayTests()
 		{
 			new FormBase(new App(), false, 800, 480);
-			foreach (string id in new[] { "highscore", "meat", "badge" })
-			{
-				try { var loaded = GameData.Instance[id]; }
-				catch (KeyNotFoundException) { GameData.Instance.Load(id, id + ".mgf", true); }
-			}
-			AudioManager.LoadSound();
+			GameSetup.Load();
 		}
 
 		// Opens a level from level select and picks tap mode, with the first-time help pages seen.

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TDCore;
@@ -13,14 +12,9 @@ namespace Wolfpuff.Tests
 		const string Name = "savetest.mgf";
 		static readonly string File_ = Path.Combine(ApplicationBase.Path, Name);
 
-		// The sets WolfGameApplication.Init loads, unless a test before has loaded them.
 		static SaveDataTests()
 		{
-			foreach (string id in new[] { "highscore", "meat", "badge" })
-			{
-				try { var loaded = GameData.Instance[id]; }
-				catch (KeyNotFoundException) { GameData.Instance.Load(id, id + ".mgf", true); }
-			}
+			GameSetup.Load();
 		}
 
 		// Level names no other test or save file holds.
