@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using TDCore;
 using TDMaths;
@@ -188,7 +190,11 @@ namespace Wolfpuff.Tests
 			Menu("More", "Run Physics");
 			string moved = Describe();
 			Assert.NotEqual(before, moved);
+			// Saved where the decimal separator is a comma, it loads back the same.
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 			Menu("Quick", "Save");
+			Thread.CurrentThread.CurrentCulture = culture;
 			Menu("File", "New");
 			Assert.Empty(Ed.World.Entities);
 			Menu("Quick", "Load");

@@ -205,13 +205,54 @@ namespace Wolfpuff.Tests
 		{
 			using (Form())
 			{
-				var box = new UITextBox { Font = RM.Load<Font>("TestBox", "images/UI/font.png", 4) };
+				var box = new UITextBox { Font = RM.Load<Font>("TestBox", "images/UI/font.png", 4), Position = new Vector2(100, 100), ForegroundColor = new Color(255, 0, 0) };
 				var ui = new UIManager();
 				ui.AddElement(box);
-				foreach (char c in "ab\b\b\bc")
+				// "cdef" (76 wide in a box of 50) shifts the text left; once "c" fits again it starts at the box.
+				foreach (char c in "ab\b\b\bcdef\b\b\b")
 					ui.OnKeyPress(new TDCore.KeyPressEventArgs(c));
 				Assert.Equal("c", box.Text);
+				ToolKit.Graphics.FillRectangle(Color.Black);
+				box.Draw(TimeSpan.Zero);
 				RM.UnloadResourceGroup("TestBox");
+				using (Bitmap shot = Shot())
+					Assert.Equal(new Rectangle(100, 100, 16, 30), RedBounds(shot, 100, 115));
+			}
+		}
+
+		[Fact]
+		public void TextDisplayWrapsWordsByTheirWidthOnScreen()
+		{
+			using (Form())
+			{
+				var display = new UITextDisplay { Font = RM.Load<Font>("TestWrap", Png("font.png", 95 * 3, 6, x => -1), 2) };
+				GraphicsSystem full = ToolKit.Graphics;
+				// Font widths are divided by ScaleX (0.5 at 400 wide): "ab" takes 16, " ab" 26 more.
+				ToolKit.Graphics = new GdiGraphicsSystem(null, 400, 240);
+				try
+				{
+					Assert.Equal(new[] { "ab", "ab" }, display.Wrap("ab ab", 30));
+				}
+				finally
+				{
+					ToolKit.Graphics = full;
+					RM.UnloadResourceGroup("TestWrap");
+				}
+			}
+		}
+
+		[Fact]
+		public void PanelTextIsDrawnAtItsTextPosition()
+		{
+			using (Form())
+			{
+				var panel = new wolfpuff.UIPanel { Position = new Vector2(100, 100), Text = "a", TextColor = new Color(255, 0, 0), TextPosition = new Vector2(20, 5) };
+				panel.Font = RM.Load<Font>("TestPanel", Png("font.png", 95 * 3, 6, x => -1), 2);
+				ToolKit.Graphics.FillRectangle(Color.Black);
+				panel.Draw(TimeSpan.Zero);
+				RM.UnloadResourceGroup("TestPanel");
+				using (Bitmap shot = Shot())
+					Assert.Equal(new Rectangle(120, 105, 3, 6), RedBounds(shot, 110, 110));
 			}
 		}
 	}

@@ -86,6 +86,17 @@ namespace Wolfpuff.Tests
 			ui.NextTab();
 			ui.NextTab();
 			Assert.Equal(new[] { "a.leave", "b.enter", "b.leave", "b.enter", "b.leave", "a.enter" }, log);
+
+			// Back from the third tab element after the list has shrunk to one lands on that one.
+			var c = Element(log, "c", 200, 0);
+			ui.AddElement(c, true);
+			ui.NextTab();
+			ui.NextTab();
+			ui.RemoveElement(b);
+			ui.RemoveElement(c);
+			log.Clear();
+			ui.PreviousTab();
+			Assert.Equal(new[] { "c.leave", "a.enter" }, log);
 		}
 	}
 }

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using TDCore;
 using TDMaths;
 using TDWM6;
@@ -119,6 +123,8 @@ namespace Wolfpuff.Tests
 			// The new button jumps about for some 3 s.
 			Frames(4);
 			Assert.Equal(PuffType.ICE, world.Wolf.BonusPuffs.Single());
+			var buttons = (List<UIOptionButton>)typeof(GameScreen).GetField("bonusPuffOptionBtns", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameScreen.Instance);
+			Assert.Equal(new Vector2(5, 414), buttons.Single().Position);
 			GameData.Option.SetBool("comicICE", true);
 			Tap(37, 446, 0.1);
 			Assert.Equal(PuffType.ICE, world.Wolf.PuffType);
@@ -165,6 +171,32 @@ namespace Wolfpuff.Tests
 			Step(world, 2);
 			Assert.Empty(world.Entities.OfType<ExplosiveBarrel>());
 			Assert.Empty(world.Entities.OfType<Pig>());
+
+			// The blast is centred on the barrel: a pig 180 from its middle, in a radius of 188, dies.
+			world = new World();
+			ExplosiveBarrel barrel = world.CreateExplosiveBarrel(400, world.GroundLevel - 21, 0);
+			world.CreatePig(580, world.GroundLevel - 21, PigType.GetPigType(0));
+			Step(world, 0.5);
+			barrel.SetFire(1000);
+			Step(world, 2);
+			Assert.Empty(world.Entities.OfType<Pig>());
+		}
+
+		[Fact]
+		public void ABurningTriangleShowsThreeFlamesOnItsEdges()
+		{
+			var world = new World();
+			BuildingPart part = world.CreateBuildingPart(400, world.GroundLevel - 40, 0, BuildingMaterial.STRAW, BuildingPartType.TRIANGLE);
+			part.SetFire(100000);
+			Step(world, 0.1);
+			Assert.True(part.OnFlame);
+			world.CameraPos = new Vector3(0, 0, 0);
+			world.Draw();
+			string shot = Path.Combine(ApplicationBase.Path, "flameshot.png");
+			ToolKit.Graphics.SaveScreenShot(shot);
+			// A fourth flame would show where the flames start, at the world's origin.
+			using (var b = new Bitmap(shot))
+				Assert.NotEqual(System.Drawing.Color.FromArgb(255, 112, 16).ToArgb(), b.GetPixel(16, 16).ToArgb());
 		}
 
 		[Fact]

@@ -74,6 +74,10 @@ namespace Wolfpuff.Tests
 			level.HighScore = 11000;
 			Assert.Equal(2, level.MeatEarned);
 			Assert.Equal(12000, level.HighScore);
+			// A score under the 10000 a new level shows is not kept.
+			var other = new Level(NewLevel());
+			other.HighScore = 5000;
+			Assert.Equal(10000, other.HighScore);
 		}
 
 		[Fact]

@@ -60,7 +60,7 @@ namespace TDGUI
                 return;
             }
             tabIdx--;
-            if (tabIdx < 0)
+            if (tabIdx < 0 || tabIdx >= tab_.Count)
             {
                 tabIdx = tab_.Count-1;
             }

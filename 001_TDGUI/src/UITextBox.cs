@@ -33,8 +33,8 @@ namespace TDGUI
         /// <summary>
         /// The cursor x is worked out in screen space. The font width is divided by
         /// Graphics.ScaleX. Font is read without a check whenever the index is above 0. Once the
-        /// cursor passes Width minus 2, the text shifts left by the overflow. Example: x at 0,
-        /// width 100, text 110 wide gives an offset of 12.
+        /// cursor passes Width minus 2, the text shifts left by the overflow, and back once the text
+        /// fits again. Example: x at 0, width 100, text 110 wide gives an offset of 12.
         /// </summary>
         public int CursorIndex
         {
@@ -51,6 +51,10 @@ namespace TDGUI
                 if (cursorX_ > maxX)
                 {
                     cursorOffset_ = (int)(cursorX_ - maxX);
+                }
+                else
+                {
+                    cursorOffset_ = 0;
                 }
             }
         }
@@ -112,7 +116,6 @@ namespace TDGUI
                 cursorHeight_ = (int)(Height * 0.75f);
                 TDCore.ToolKit.Graphics.DrawLine(ForegroundColor, cursorX_ - cursorOffset_, cursorY_, cursorX_ - cursorOffset_, cursorY_ + cursorHeight_);
             }
-            base.Draw(timeElapsed);
         }
 
         /// <summary>

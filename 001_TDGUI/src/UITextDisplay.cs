@@ -77,10 +77,10 @@ namespace TDGUI
             float scalex = TDCore.ToolKit.Graphics.ScaleX;
             foreach (string term in terms)
             {
-                int width = Font.GetTextWidth(currentText);
+                int width = (int)(Font.GetTextWidth(currentText) / scalex);
 
-                if (width > maxLength ||
-                    width + Font.GetTextWidth(" " + term) > maxLength)
+                if (currentText.Length > 0 && (width > maxLength ||
+                    width + Font.GetTextWidth(" " + term) / scalex > maxLength))
                 {
                     lines.Add(currentText);
                     currentText = "";

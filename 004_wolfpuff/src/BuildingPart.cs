@@ -200,8 +200,7 @@ namespace wolfpuff
                 int vertexCount = PhysicsBody.GetVertexCount();
                 for (int i = 0; i < numFlames; ++i)
                 {
-                    // Sprites beyond the vertex count are not moved, and since DrawFlame draws all
-                    // four, they show wherever they last were.
+                    // Sprites beyond the vertex count are not moved, and DrawFlame leaves them out.
                     if (i < vertexCount)
                     {
                         Vector2 v = PhysicsBody.GetVertex(i % vertexCount);
@@ -277,7 +276,7 @@ namespace wolfpuff
 
         protected void DrawFlame()
         {
-            for (int i = 0; i < numFlames; ++i)
+            for (int i = 0; i < numFlames && i < PhysicsBody.GetVertexCount(); ++i)
             {
                 world_.DrawQuad(flameQuads[i]);
             }
@@ -297,7 +296,7 @@ namespace wolfpuff
             // not tip it over.
             if (buildingMaterial_ == BuildingMaterial.METAL
                 && we is Pig
-                && this.AngularVelocity < Math.PI / 6)
+                && Math.Abs(this.AngularVelocity) < Math.PI / 6)
             {
                 this.AngularVelocity = 0;
             }

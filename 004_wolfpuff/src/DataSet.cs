@@ -22,7 +22,7 @@ namespace wolfpuff {
                     while ((str = reader.ReadLine()) != null) {
                         try {
                             string line = isEncrypted ? EncryptionHandler.DecryptString(str, "PASSPHRASE_PLACEHOLDER") : str;
-                            string[] result = line.Split('=');
+                            string[] result = line.Split(new char[] { '=' }, 2);
 
                             if (result.Length == 2) {
                                 data_.Add(result[0], result[1]);

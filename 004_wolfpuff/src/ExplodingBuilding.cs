@@ -14,7 +14,7 @@ namespace wolfpuff
         /// <summary>
         /// Gravity and textures of the fragments
         /// </summary>
-        static float fragmentGravity_ = 60;
+        float fragmentGravity_ = 60;
         /// <summary>
         /// Loaded in a static initialiser, so loading happens when the class is first used, not per
         /// explosion.
@@ -76,8 +76,7 @@ namespace wolfpuff
             if (originalBuildingPart.Frozen)
             {
                 buildingTexture = iceFragmentTexture_;
-                // Gravity is a static shared field, so the latest explosion sets it for every
-                // explosion still active: ice fragments fall four times faster.
+                // Ice fragments fall four times faster.
                 fragmentGravity_ = 240;
             }
             else

@@ -93,7 +93,7 @@ namespace wolfpuff
                 // fired.
                 if (explodingQuad_.AnimationState >= 0.2f && physicsBody_.Active)
                 {
-                    world_.CreateExplosion(quad_.Position.X, quad_.Position.Y, BARREL_EXPLOSION_STRENGTH);
+                    world_.CreateExplosion(rectangleBody_.Position.X, rectangleBody_.Position.Y, BARREL_EXPLOSION_STRENGTH);
                     physicsBody_.Active = false;
                 }
                 // With the default CLAMP wrap the state stops at 1, so 0.7 s after the start it

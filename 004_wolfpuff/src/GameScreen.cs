@@ -33,7 +33,7 @@ namespace wolfpuff
         float totalIntervalMouseMoveDist = 0;
         float totalMouseMoveInterval = 0;
         float mouseMoveVelocity_ = 0.0f;
-        float lastMouseMoveTime = 0.0f;
+        int lastMouseMoveTime = 0;
 
         static Font scoreFont;
 
@@ -1016,7 +1016,7 @@ namespace wolfpuff
                 totalMouseMoveInterval = 0;
 
                 mouseMoveVelocity_ = 0.0f;
-                lastMouseMoveTime = (float)(System.Environment.TickCount - 10);
+                lastMouseMoveTime = System.Environment.TickCount - 10;
             }
 
             return true;

@@ -25,7 +25,7 @@ namespace wolfpuff {
 				return GameData.Instance["highscore"].GetInt(FileName, 10000);
 			}
 			set {
-				if (value > GameData.Instance["highscore"].GetInt(FileName) ) {
+				if (value > GameData.Instance["highscore"].GetInt(FileName, 10000) ) {
 					GameData.Instance["highscore"].SetInt(FileName, value);
 				}
 			}

@@ -222,7 +222,11 @@ namespace wolfpuff
 							{
 								selectedBody_.IsRandom = !selectedBody_.IsRandom;
 
-								if (selectedBody_.IsRandom)
+								if (selectedBody_.IsFocus)
+								{
+									selectedBody_.Quad.Tint = Color.Blue;
+								}
+								else if (selectedBody_.IsRandom)
 								{
 									selectedBody_.Quad.Tint = Color.Green;
 								}
@@ -272,6 +276,7 @@ namespace wolfpuff
 						{
 							LevelEditorSettingsForm form = new LevelEditorSettingsForm();
 							form.ShowDialog();
+							form.Dispose();
 						};
 				CreateContextMenuItem("Reset Options", moreMenu).Click
 					+= delegate(object o, EventArgs e)
@@ -740,6 +745,7 @@ namespace wolfpuff
 			// A new TextureElement is made from the pig texture so that rotating the button
 			// picture does not rotate the shared pig texture.
 			TextureElement temp = new TextureElement(selectedPigType.NormalTexture);
+			temp.DrawRotated = true;
 
 			placePigBtn.RemoveTexture("pic");
 			placePigBtn.AddTexture("pic", temp);
@@ -1068,6 +1074,7 @@ namespace wolfpuff
 			ShowTextRiser = false;
 
 			CreateWorld(false);
+			selectedBody_ = null;
 
 			foreach (WorldEntity e in world_.Entities)
 			{

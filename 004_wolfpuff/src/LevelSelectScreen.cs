@@ -78,7 +78,7 @@ namespace wolfpuff
             List<string> directories = new List<string>();
             foreach (string directory in Directory.GetDirectories(Working))
             {
-                Match testtitle = Regex.Match(directory, @"\d*_.*");
+                Match testtitle = Regex.Match(Path.GetFileName(directory), @"^\d+_.*");
                 if (testtitle.Success)
                 {
                     directories.Add(directory);
@@ -337,7 +337,7 @@ namespace wolfpuff
             // row, the row is shifted down by half a row plus gap: 87 + (93 + 40) / 2 = 153.
             int NumOfColumn = (pages_[CurrentPageNumber].NumOfLevels > 5) ? 2 : 1;
 
-            int numInColumn = (int)Math.Ceiling((double)(pages_[CurrentPageNumber].NumOfLevels / NumOfColumn));
+            int numInColumn = (int)Math.Ceiling((double)pages_[CurrentPageNumber].NumOfLevels / NumOfColumn);
             int width = 96;
             int height = 93;
 

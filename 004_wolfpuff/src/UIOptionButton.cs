@@ -93,6 +93,10 @@ namespace wolfpuff
                     jumpTimes--;
                     jumpHeight *= 0.7f;
                     jumpCycleTime *= 0.9f;
+                    if (jumpTimes == 0)
+                    {
+                        jumpCounter = 0;
+                    }
                 }
                 // A half sine wave upward (negative Y) from the rest position.
                 base.Position = originalPos + new Vector2(0, -(float)Math.Sin(jumpCounter / jumpCycleTime * 3.14f) * jumpHeight);

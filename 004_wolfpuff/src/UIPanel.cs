@@ -33,8 +33,7 @@ namespace wolfpuff
             textures_ = new Dictionary<string, TextureElement>();
             text_ = "";
             backgroundColor_ = new Color(0, 32, 64, 128);
-            // Text colour starts with zero alpha.
-            textColor_ = new Color(255, 255, 255, 0);
+            textColor_ = new Color(255, 255, 255, 255);
         }
 
         public string Text
@@ -111,8 +110,7 @@ namespace wolfpuff
             // draw text
             if (text_.Length > 0 && font_ != null)
             {
-                // The X offset is taken from TextPosition.Y and the Y offset from TextPosition.X.
-                Graphics.DrawText(text_, textColor_, font_, (int)(AbsPosition.X + textPos_.Y), (int)(AbsPosition.Y + textPos_.X));
+                Graphics.DrawText(text_, textColor_, font_, (int)(AbsPosition.X + textPos_.X), (int)(AbsPosition.Y + textPos_.Y));
             }
             base.Draw(timeElapsed);
         }

@@ -1324,21 +1324,20 @@ namespace wolfpuff
         }
 
         /// <summary>
-        /// Writes numbers through string concatenation, which uses the current culture, while
-        /// loading always parses with en-US.
+        /// Writes numbers in en-US, as loading parses them.
         /// </summary>
         private void SaveEntity(WorldEntity we, XmlTextWriter xmlWriter)
         {
             xmlWriter.WriteStartElement("x");
-            xmlWriter.WriteString("" + we.Position.X);
+            xmlWriter.WriteString(we.Position.X.ToString(World.CultureInfo));
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteStartElement("y");
-            xmlWriter.WriteString("" + we.Position.Y);
+            xmlWriter.WriteString(we.Position.Y.ToString(World.CultureInfo));
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteStartElement("rotation");
-            xmlWriter.WriteString("" + we.Rotation);
+            xmlWriter.WriteString(we.Rotation.ToString(World.CultureInfo));
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteStartElement("focus");
@@ -1665,11 +1664,11 @@ namespace wolfpuff
         private void SaveWindVelocity(XmlTextWriter xmlWriter)
         {
             xmlWriter.WriteStartElement("x");
-            xmlWriter.WriteString("" + WindVelocity.X);
+            xmlWriter.WriteString(WindVelocity.X.ToString(World.CultureInfo));
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteStartElement("y");
-            xmlWriter.WriteString("" + WindVelocity.Y);
+            xmlWriter.WriteString(WindVelocity.Y.ToString(World.CultureInfo));
             xmlWriter.WriteEndElement();
         }
 
@@ -1785,8 +1784,8 @@ namespace wolfpuff
         }
 
         /// <summary>
-        /// Writes the whole level as indented XML. Any failure is swallowed, and the writer is not
-        /// closed on that path.
+        /// Writes the whole level as indented XML. A failure is shown in an error dialog, and the
+        /// writer is not closed on that path.
         /// </summary>
         public void SaveToFile(string filename, bool backupFile)
         {
@@ -1862,8 +1861,9 @@ namespace wolfpuff
 
                 xmlWriter.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Helper.ShowErrorDialog("Could not save " + filename + ": " + ex.Message);
             }
         }
     }

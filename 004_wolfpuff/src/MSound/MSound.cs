@@ -342,6 +342,7 @@ namespace MSound
 					// Set before Start so a second call made before the thread runs is already
 					// refused.
 					mbPlaying     = true;
+					mThreadExitEvent.Reset();
 					mSoundThread.Start();
 					return true;
 				}
@@ -408,6 +409,11 @@ namespace MSound
 		{
 			if (System.IO.File.Exists(filename))
 			{
+				if (mSoundThread == null && mSound != IntPtr.Zero)
+				{
+					SndClose(mSound);
+					mSound = IntPtr.Zero;
+				}
 				uint rc = SndOpen(filename, ref mSound);
 
 				if (rc != 0)

@@ -133,6 +133,11 @@ public class Wave
             uint surplus = readLength;
             if ((surplus % align) != 0)
                 surplus += (uint)(align -(surplus % align));
+            if (lpData != IntPtr.Zero && dwBufferLength < surplus)
+            {
+                Memory.LocalFree(lpData);
+                lpData = IntPtr.Zero;
+            }
             dwBufferLength = surplus;
             byte[] b = new byte[readLength];
             rdr.Read(b, 0, b.Length);

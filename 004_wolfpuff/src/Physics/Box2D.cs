@@ -146,7 +146,7 @@ namespace wolfpuff.Physics
         
         /// <summary>
         /// Runs inside a native world step. Pointers missing from BodyPtrTable produce a null Body
-        /// and the event is dropped. Both entities receive the same normal vector, unchanged.
+        /// and the event is dropped. The normal points from A to B, so B receives it reversed.
         /// </summary>
         private static void BeginContact(IntPtr bodyPtrA, IntPtr bodyPtrB, float normalX, float normalY)
         {
@@ -159,7 +159,7 @@ namespace wolfpuff.Physics
                 WorldEntity weA = (WorldEntity)bodyA.GetUserData();
                 WorldEntity weB = (WorldEntity)bodyB.GetUserData();
                 weA.BeginContact(weB, new Vector2(normalX, normalY));
-                weB.BeginContact(weA, new Vector2(normalX, normalY));
+                weB.BeginContact(weA, new Vector2(-normalX, -normalY));
             }
         }
 

@@ -246,9 +246,11 @@ namespace wolfpuff.Physics
         /// <returns>PhysicsBody at point, otherwise null.</returns>
         public PhysicsBody GetPhysicsBodyAt(Vector2 point)
         {
-            // When GetBodyAt finds nothing, the loop matches no body and null is returned, unless
-            // some wrapped body holds that same pointer.
+            // When GetBodyAt finds nothing, null is returned, even if a failed creation wrapped a
+            // null pointer.
             IntPtr bodyPtr = Box2D.GetBodyAt ( this.box2DWorld_, point.X, point.Y );
+            if (bodyPtr == IntPtr.Zero)
+                return null;
 		    // Linear scan. This assumes every stored PhysicsBody has a non-null body_, because
 		    // body_ is dereferenced without a check.
 		    foreach ( PhysicsBody pb in this.physicsBodies)
