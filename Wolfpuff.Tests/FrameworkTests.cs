@@ -57,6 +57,7 @@ namespace Wolfpuff.Tests
 
 		static Bitmap Shot()
 		{
+			Directory.CreateDirectory(Path.Combine(ApplicationBase.Path, "testimages"));
 			string file = Path.Combine(ApplicationBase.Path, "testimages", "shot.png");
 			ToolKit.Graphics.SaveScreenShot(file);
 			return new Bitmap(file);
