@@ -276,7 +276,8 @@ namespace wolfpuff
 
         protected void DrawFlame()
         {
-            for (int i = 0; i < numFlames && i < PhysicsBody.GetVertexCount(); ++i)
+            int vertexCount = PhysicsBody.GetVertexCount();
+            for (int i = 0; i < numFlames && i < vertexCount; ++i)
             {
                 world_.DrawQuad(flameQuads[i]);
             }
