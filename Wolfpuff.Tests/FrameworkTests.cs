@@ -55,6 +55,12 @@ namespace Wolfpuff.Tests
 			return "testimages/" + name;
 		}
 
+		// A font of white cells 3 wide and 6 high with a gap of 2, in the given group.
+		static Font CellFont(string group)
+		{
+			return RM.Load<Font>(group, Png("font.png", 95 * 3, 6, x => -1), 2);
+		}
+
 		static Bitmap Shot()
 		{
 			Directory.CreateDirectory(Path.Combine(ApplicationBase.Path, "testimages"));
@@ -179,7 +185,7 @@ namespace Wolfpuff.Tests
 			using (Form())
 			{
 				// Cells 3 wide and 6 high, gap 2: "ab" is 3 + 2 + 3 = 8 wide; tab and 'é' are nothing.
-				Font f = RM.Load<Font>("TestFont", Png("font.png", 95 * 3, 6, x => -1), 2);
+				Font f = CellFont("TestFont");
 				Assert.Equal(8, f.GetTextWidth("a\tb\u00e9"));
 				Assert.Equal(0, f.GetTextWidth("\n"));
 
@@ -226,7 +232,7 @@ namespace Wolfpuff.Tests
 		{
 			using (Form())
 			{
-				var display = new UITextDisplay { Font = RM.Load<Font>("TestWrap", Png("font.png", 95 * 3, 6, x => -1), 2) };
+				var display = new UITextDisplay { Font = CellFont("TestWrap") };
 				GraphicsSystem full = ToolKit.Graphics;
 				// Font widths are divided by ScaleX (0.5 at 400 wide): "ab" takes 16, " ab" 26 more.
 				ToolKit.Graphics = new GdiGraphicsSystem(null, 400, 240);
@@ -247,8 +253,7 @@ namespace Wolfpuff.Tests
 		{
 			using (Form())
 			{
-				var panel = new wolfpuff.UIPanel { Position = new Vector2(100, 100), Text = "a", TextColor = new Color(255, 0, 0), TextPosition = new Vector2(20, 5) };
-				panel.Font = RM.Load<Font>("TestPanel", Png("font.png", 95 * 3, 6, x => -1), 2);
+				var panel = new wolfpuff.UIPanel { Position = new Vector2(100, 100), Text = "a", TextColor = new Color(255, 0, 0), TextPosition = new Vector2(20, 5), Font = CellFont("TestPanel") };
 				ToolKit.Graphics.FillRectangle(Color.Black);
 				panel.Draw(TimeSpan.Zero);
 				RM.UnloadResourceGroup("TestPanel");
