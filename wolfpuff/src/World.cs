@@ -100,7 +100,7 @@ namespace wolfpuff
         private float blowStrength_ = 0.0f;
         private float prevBlowStrength = 0.0f;
         #region For game play
-        public float AutoFocusSpeed = 3000.0f;
+        public float AutoFocusSpeed = AutoFocusDefaultSpeed;
         public bool ConstrainCamera = true;
         public enum AutoFocusTarget { Wolf, Stage }
         public AutoFocusTarget autoFocusTarget = AutoFocusTarget.Wolf;
@@ -363,7 +363,7 @@ namespace wolfpuff
 
         /// <summary>
         /// Every body within the radius of the ground's query is hit: pigs and barrels lose all
-        /// hitpoints, building parts lose durability equal to AutoFocusDefaultSpeed (3000).
+        /// hitpoints, building parts lose 3000 durability.
         /// </summary>
         public void CreateExplosion(float x, float y, float radius)
         {
@@ -378,7 +378,7 @@ namespace wolfpuff
                 else if (pb.UserData is BuildingPart)
                 {
                     BuildingPart bp = (BuildingPart)pb.UserData;
-                    bp.Durability -= AutoFocusDefaultSpeed;
+                    bp.Durability -= 3000;
                 }
                 else if (pb.UserData is ExplosiveBarrel)
                 {
