@@ -1778,7 +1778,7 @@ namespace wolfpuff
             }
             else
             {
-                filePath = System.IO.Path.Combine(System.IO.Path.Combine(ApplicationBase.Path, LevelTag), fileName);
+                filePath = System.IO.Path.Combine(System.IO.Path.Combine(ApplicationBase.Path, "Level"), fileName);
             }
             return filePath;
         }
