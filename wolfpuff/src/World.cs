@@ -888,13 +888,13 @@ namespace wolfpuff
             // collisions produce one sound.
             if (MetalHit)
             {
-                AudioManager.PlayImpactRandom(1, MetalHitForce);
+                AudioManager.PlayImpactRandom(SurfaceMaterial.STONE, MetalHitForce);
                 MetalHit = false;
                 MetalHitForce = 0;
             }
             if (StrawHit)
             {
-                AudioManager.PlayImpactRandom(0, StrawHitForce);
+                AudioManager.PlayImpactRandom(SurfaceMaterial.WOOD, StrawHitForce);
                 StrawHit = false;
                 StrawHitForce = 0;
             }
