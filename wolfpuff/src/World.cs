@@ -1253,29 +1253,29 @@ namespace wolfpuff
         /// </summary>
         public int CalculateRightMostObjectPosition()
         {
-            int min = 800;
+            int rightMost = 800;
             foreach (Pig pig in pigList_)
             {
-                if (pig.Position.X > min)
+                if (pig.Position.X > rightMost)
                 {
-                    min = (int)pig.Position.X;
+                    rightMost = (int)pig.Position.X;
                 }
             }
             foreach (BuildingPart bp in buildingPartList_)
             {
-                if (bp.Position.X > min)
+                if (bp.Position.X > rightMost)
                 {
-                    min = (int)bp.Position.X;
+                    rightMost = (int)bp.Position.X;
                 }
             }
-            foreach (ExplosiveBarrel bp in explosiveBarrelList_)
+            foreach (ExplosiveBarrel eb in explosiveBarrelList_)
             {
-                if (bp.Position.X > min)
+                if (eb.Position.X > rightMost)
                 {
-                    min = (int)bp.Position.X;
+                    rightMost = (int)eb.Position.X;
                 }
             }
-            return min;
+            return rightMost;
         }
 
         /// <summary>
@@ -1553,9 +1553,9 @@ namespace wolfpuff
             worldEntityData.Set(eb);
         }
 
-        private void SavePowerup(Powerup eb, XmlTextWriter xmlWriter)
+        private void SavePowerup(Powerup powerup, XmlTextWriter xmlWriter)
         {
-            SaveEntity(eb, xmlWriter);
+            SaveEntity(powerup, xmlWriter);
         }
 
         private void LoadBonusPuff(XmlReader xmlReader)
