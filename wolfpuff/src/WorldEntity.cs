@@ -77,7 +77,7 @@ namespace wolfpuff
                 {
                     // A light blue tint marks a frozen entity; unfreezing always resets the tint
                     // to white, which also drops any other tint set earlier.
-                    quad_.Tint = new Color((byte)130,(byte)176,(byte)255,(byte)255);
+                    quad_.Tint = new Color(130,176,255,255);
                 }
                 else
                 {
