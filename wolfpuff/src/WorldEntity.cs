@@ -148,9 +148,9 @@ namespace wolfpuff
             {
                 // Scales both velocities by a random factor in [0.75, 1.25), e.g. a random value
                 // of 0.9 gives 1 + 0.4 / 2 = 1.2.
-                float f = 1 + (MathHelper.RandomFloat() - 0.5f) / 2;
-                this.LinearVelocity *= f;
-                this.AngularVelocity *= f;
+                float randomFactor = 1 + (MathHelper.RandomFloat() - 0.5f) / 2;
+                this.LinearVelocity *= randomFactor;
+                this.AngularVelocity *= randomFactor;
             }
 
         }
