@@ -182,7 +182,7 @@ namespace wolfpuff.Physics
             }
             else
             {
-                lastUpdateTime_ = (float)time;
+                lastUpdateTime_ = time;
                 Box2D.UpdateWorld(this.box2DWorld_, time, this.firstSimulation, bodies, xPos, yPos, rotation, 
                     linearVelX, linearVelY, MAX_BODIES, out bodyCount);
             }
