@@ -67,8 +67,7 @@ namespace wolfpuff.Physics
         /// <param name="type">The type.</param>
         public void SetBodyType(BodyType type)
         {
-            int bodyType = (int)type;
-            Box2DBody.SetBodyType(this.bodyPtr_, bodyType);
+            Box2DBody.SetBodyType(this.bodyPtr_, (int)type);
         }
 
         /// <summary>
