@@ -227,7 +227,7 @@ namespace wolfpuff.Physics
         /// <param name="bodyPtr">The body PTR.</param>
         /// <param name="density">The density.</param>
         [DllImport(BOX2D_DLL, EntryPoint = "GetBodyDensity")]
-        public static extern void GetBodyDensity(IntPtr bodyPtr_, out float density);
+        public static extern void GetBodyDensity(IntPtr bodyPtr, out float density);
 
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace wolfpuff.Physics
         /// <param name="x">The x.</param>
         /// <param name="y">The y.</param>
         [DllImport(BOX2D_DLL, EntryPoint = "GetBodyVertex")]
-        public static extern void GetBodyVertex(IntPtr bodyPtr_,  Int32 index, out float x, out float y);
+        public static extern void GetBodyVertex(IntPtr bodyPtr,  Int32 index, out float x, out float y);
 
         /// <summary>
         /// Gets the body vertex count.
@@ -246,7 +246,7 @@ namespace wolfpuff.Physics
         /// <param name="bodyPtr">The body PTR.</param>
         /// <param name="vertexCount">The vertex count.</param>
         [DllImport(BOX2D_DLL, EntryPoint = "GetBodyVertexCount")]
-        public static extern void GetBodyVertexCount(IntPtr bodyPtr_, out Int32 vertexCount);
+        public static extern void GetBodyVertexCount(IntPtr bodyPtr, out Int32 vertexCount);
 
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace wolfpuff.Physics
         /// </summary>
         /// <param name="bodyPtr">The body PTR.</param>
         [DllImport(BOX2D_DLL, EntryPoint = "WakeContactBodies")]
-        public static extern void WakeContactBodies(IntPtr bodyPtr_);
+        public static extern void WakeContactBodies(IntPtr bodyPtr);
 
         /// <summary>
         /// Fills nearbyBodies with native pointers to bodies within radius of (posX, posY) and sets
