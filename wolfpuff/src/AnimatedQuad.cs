@@ -49,7 +49,7 @@ namespace wolfpuff
                 // stays shown.
                 if (animationState_ != 1)
                 {
-                    int spriteIdx = (int)(0);
+                    int spriteIdx = 0;
                     // E.g. 6x2 frames at state 0.5 gives frame 6, row 1, column 0.
                     spriteIdx = (int)(AnimationState * TEXTURE_SPRITE_NUM);
                     int row = spriteIdx / TEXTURE_HORIZONAL_SPRITE_COUNT;

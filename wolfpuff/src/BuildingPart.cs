@@ -218,7 +218,7 @@ namespace wolfpuff
                     fireFactor = 3.0f;
                 }
                 // decrease the life
-                durability_ -= (float)fireFactor * 200f * (float)PhysicsSimulator.LastUpdateTime;
+                durability_ -= fireFactor * 200f * PhysicsSimulator.LastUpdateTime;
                 spreadFlameElapsed += PhysicsSimulator.LastUpdateTime * 1000;  // this is the time interval spreading fire
                 if (spreadFlameElapsed > spreadFlameInterval)
                 {

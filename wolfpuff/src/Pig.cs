@@ -164,7 +164,7 @@ namespace wolfpuff
             if (OnFlame)
             {
                 // Burning drains 50 hitpoints per second, e.g. a full 100 lasts two seconds.
-                Hitpoints -= (float)PhysicsSimulator.LastUpdateTime * (float)50;   // 火烧
+                Hitpoints -= PhysicsSimulator.LastUpdateTime * 50;   // 火烧
                 flameQuad.AnimationState += (float)(timeElapsed.TotalSeconds * 5);  // 改变动画状态，让火苗动起来
             }
 
@@ -172,7 +172,7 @@ namespace wolfpuff
             if (Hitpoints <= 0 && state == PigState.ALIVE)
             {
                 state = PigState.DYING;
-                int score = (int)5000;
+                int score = 5000;
                 world_.AddTextRiser(new Vector3(Position.X, Position.Y - Type.NormalTexture.Height, 0), string.Format("{0}", score));
                 world_.Score += score;
                 AudioManager.PlayPain();

@@ -106,7 +106,7 @@ namespace wolfpuff
 			circleBody_.LinearVelocity = velocity;
 			// Custom gravity folds the world wind into a constant pull, e.g. a wind of (40, 0)
 			// gives (40, 320).
-			circleBody_.CustomGravity  = new Vector2(0, 320) + (Vector2)(world_.WindVelocity);
+			circleBody_.CustomGravity  = new Vector2(0, 320) + world_.WindVelocity;
 			circleBody_.UseCustomGravity = true;
 
 			circleBody_.SetLinearDamping (0.1f);

@@ -15,13 +15,13 @@ namespace wolfpuff
         private int buildingHeight_;
 
         public TriangleBuildingPart(Texture texture, float x, float y, float rotationInDegree, float density, World world)
-            : base(world, world.PhysicsSimulator.CreateTriangleBody(x, y, (int)(texture.Width * 3 / 4), 
-            (int)(texture.Height * 3 / 4), rotationInDegree, density))
+            : base(world, world.PhysicsSimulator.CreateTriangleBody(x, y, texture.Width * 3 / 4, 
+            texture.Height * 3 / 4, rotationInDegree, density))
         {
             world_ = world;
             buildingTexture_ = texture;
-            buildingWidth_ = (int)(buildingTexture_.Width * 3 / 4);
-            buildingHeight_ = (int)(buildingTexture_.Height * 3 / 4);
+            buildingWidth_ = buildingTexture_.Width * 3 / 4;
+            buildingHeight_ = buildingTexture_.Height * 3 / 4;
             triangleBody_ = (Physics.TriangleBody)physicsBody_;
             quad_ = new Quad(buildingTexture_, buildingWidth_, buildingHeight_);
             quad_.Position = new Vector3(triangleBody_.Position.X - buildingWidth_ / 2, triangleBody_.Position.Y - buildingHeight_ / 2, 0f);

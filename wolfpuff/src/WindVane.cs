@@ -67,7 +67,7 @@ namespace wolfpuff
                 windVelocity_ = value;
                 // Stores the exact wind direction so the wobble in Update swings about it without
                 // drifting.
-                windVaneQuad_.Rotation = (float)MathHelper.GetDirection(windVelocity_);
+                windVaneQuad_.Rotation = MathHelper.GetDirection(windVelocity_);
                 actualWindVaneRotation = windVaneQuad_.Rotation;
             }
         }
