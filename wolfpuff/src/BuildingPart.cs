@@ -171,18 +171,18 @@ namespace wolfpuff
                 case PuffType.FIRE:
                     // Label positions are offset by half their size so the icon is centred on the
                     // body.
-                    Vector2 p1 = physicsBody_.Position - new Vector2(chillyLabelQuad_.Width / 2, chillyLabelQuad_.Height / 2);
-                    chillyLabelQuad_.Position = new Vector3(p1.X, p1.Y, 0);
+                    Vector2 chillyLabelPosition = physicsBody_.Position - new Vector2(chillyLabelQuad_.Width / 2, chillyLabelQuad_.Height / 2);
+                    chillyLabelQuad_.Position = new Vector3(chillyLabelPosition.X, chillyLabelPosition.Y, 0);
                     world_.DrawQuad(chillyLabelQuad_);
                     break;
                 case PuffType.ICE:
-                    Vector2 p2 = physicsBody_.Position - new Vector2(icecreamLabelQuad_.Width / 2, icecreamLabelQuad_.Height / 2);
-                    icecreamLabelQuad_.Position = new Vector3(p2.X, p2.Y, 0);
+                    Vector2 icecreamLabelPosition = physicsBody_.Position - new Vector2(icecreamLabelQuad_.Width / 2, icecreamLabelQuad_.Height / 2);
+                    icecreamLabelQuad_.Position = new Vector3(icecreamLabelPosition.X, icecreamLabelPosition.Y, 0);
                     world_.DrawQuad(icecreamLabelQuad_);
                     break;
                 case PuffType.SMELLY:
-                    Vector2 p3 = physicsBody_.Position - new Vector2(onionLabelQuad_.Width / 2, onionLabelQuad_.Height / 2);
-                    onionLabelQuad_.Position = new Vector3(p3.X, p3.Y, 0);
+                    Vector2 onionLabelPosition = physicsBody_.Position - new Vector2(onionLabelQuad_.Width / 2, onionLabelQuad_.Height / 2);
+                    onionLabelQuad_.Position = new Vector3(onionLabelPosition.X, onionLabelPosition.Y, 0);
                     world_.DrawQuad(onionLabelQuad_);
                     break;
 
@@ -203,12 +203,12 @@ namespace wolfpuff
                     // Sprites beyond the vertex count are not moved, and DrawFlame leaves them out.
                     if (i < vertexCount)
                     {
-                        Vector2 v = PhysicsBody.GetVertex(i % vertexCount);
-                        Vector2 v2 = PhysicsBody.GetVertex((i + 1) % vertexCount);
+                        Vector2 vertex = PhysicsBody.GetVertex(i % vertexCount);
+                        Vector2 nextVertex = PhysicsBody.GetVertex((i + 1) % vertexCount);
                         // The flame sits 30% of the way along each edge from its starting vertex.
-                        Vector2 vMiddle = (v2 - v) * 0.3f + v;
+                        Vector2 flamePosition = (nextVertex - vertex) * 0.3f + vertex;
                         flameQuads[i].AnimationState += 3 * (float)timeElapsed.TotalSeconds;
-                        flameQuads[i].Position = new Vector3(vMiddle.X - flameQuads[i].Width / 2, vMiddle.Y - flameQuads[i].Height / 2, 0);
+                        flameQuads[i].Position = new Vector3(flamePosition.X - flameQuads[i].Width / 2, flamePosition.Y - flameQuads[i].Height / 2, 0);
                     }
                 }
 
@@ -310,33 +310,33 @@ namespace wolfpuff
             {
                 return;
             }
-            float fl = 1;
+            float damageWeight = 1;
             if (we is Puff)
             {
                 // Fire puff damage is weighted by half the puff's scaled mass, not a fixed factor.
-                fl = we.PhysicsBody.GetMass() / PhysicsSimulator.Scale / 2;
+                damageWeight = we.PhysicsBody.GetMass() / PhysicsSimulator.Scale / 2;
             }
             // Damage is the combined velocity along the contact normal, so glancing hits cost
             // little.
-            float f = Math.Abs(Vector2.Dot((we.LinearVelocity + this.LinearVelocity) * fl, normal));
-            if (f > 0)
+            float impact = Math.Abs(Vector2.Dot((we.LinearVelocity + this.LinearVelocity) * damageWeight, normal));
+            if (impact > 0)
             {
-                durability_ -= f;
+                durability_ -= impact;
             }
             // Hit effects need either a strong impact above 200 or a part that has just run out of
             // durability.
-            if (f > 200 || durability_ <= 0)
+            if (impact > 200 || durability_ <= 0)
             {
                 if (buildingMaterial_ == BuildingMaterial.STRAW) // 当材料是 straw , 显示草叶飞舞
                 {
                     world_.StrawHit = true;
                     // Only the strongest hit this round is kept for the effect.
-                    world_.StrawHitForce = Math.Max(world_.StrawHitForce, f);
+                    world_.StrawHitForce = Math.Max(world_.StrawHitForce, impact);
                 }
                 else if (buildingMaterial_ == BuildingMaterial.METAL && we is BuildingPart && ((BuildingPart)we).BuildingMaterial == BuildingMaterial.METAL)
                 {
                     world_.MetalHit = true;
-                    world_.MetalHitForce = Math.Max(world_.MetalHitForce, f);
+                    world_.MetalHitForce = Math.Max(world_.MetalHitForce, impact);
                 }
             }
         }
