@@ -72,22 +72,22 @@ namespace wolfpuff
             // explosion.
             woodFragmentTexture_.ColorKey = Config.Drawing.ColorKey;
             iceFragmentTexture_.ColorKey = Config.Drawing.ColorKey;
-            Texture buildingTexture;
+            Texture fragmentTexture;
             if (originalBuildingPart.Frozen)
             {
-                buildingTexture = iceFragmentTexture_;
+                fragmentTexture = iceFragmentTexture_;
                 // Ice fragments fall four times faster.
                 fragmentGravity_ = 240;
             }
             else
             {
-                buildingTexture = woodFragmentTexture_;
+                fragmentTexture = woodFragmentTexture_;
                 fragmentGravity_ = 60;
             }
 
-            fragmentQuad_ = new Quad(buildingTexture);
+            fragmentQuad_ = new Quad(fragmentTexture);
             fragmentQuad_.DrawRotated = true;
-            fragmentQuad_.Center = new Vector3(buildingTexture.Width / 2, buildingTexture.Height / 2, 0);
+            fragmentQuad_.Center = new Vector3(fragmentTexture.Width / 2, fragmentTexture.Height / 2, 0);
             // Spreads the launch directions evenly around a full circle, one step per fragment.
             float angleStep = (float)(Math.PI * 2.0 / fragmentCount_);
             int originalPhysicsBodyVertexCount = originalBuildingPart.PhysicsBody.GetVertexCount();
@@ -97,15 +97,15 @@ namespace wolfpuff
                 // each edge, and any more at the explosion centre.
                 if (i < (originalPhysicsBodyVertexCount))
                 {
-                    Vector2 temp = originalBuildingPart.PhysicsBody.GetVertex(i);
-                    fragPosition.Add(new Vector3(temp.X, temp.Y, 0));
+                    Vector2 vertex = originalBuildingPart.PhysicsBody.GetVertex(i);
+                    fragPosition.Add(new Vector3(vertex.X, vertex.Y, 0));
                 }
                 else if (i < (originalPhysicsBodyVertexCount * 2))
                 {
-                    Vector2 temp0 = originalBuildingPart.PhysicsBody.GetVertex(i % originalPhysicsBodyVertexCount);
-                    Vector2 temp1 = originalBuildingPart.PhysicsBody.GetVertex((i + 1) % originalPhysicsBodyVertexCount);
-                    Vector2 temp = (temp1 - temp0) * 0.3f + temp0;
-                    fragPosition.Add(new Vector3(temp.X, temp.Y, 0));
+                    Vector2 vertex = originalBuildingPart.PhysicsBody.GetVertex(i % originalPhysicsBodyVertexCount);
+                    Vector2 nextVertex = originalBuildingPart.PhysicsBody.GetVertex((i + 1) % originalPhysicsBodyVertexCount);
+                    Vector2 edgePoint = (nextVertex - vertex) * 0.3f + vertex;
+                    fragPosition.Add(new Vector3(edgePoint.X, edgePoint.Y, 0));
                 }
                 else
                 {
