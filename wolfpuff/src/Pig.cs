@@ -239,10 +239,10 @@ namespace wolfpuff
             {
                 // Damage equals the combined velocity along the contact normal; only parts,
                 // explosion pieces, the ground, or any puff on a frozen pig hurt.
-                float fl = Math.Abs(Vector2.Dot(we.LinearVelocity + this.LinearVelocity, normal));
-                if (fl > 0)
+                float impact = Math.Abs(Vector2.Dot(we.LinearVelocity + this.LinearVelocity, normal));
+                if (impact > 0)
                 {
-                    Hitpoints -= fl;
+                    Hitpoints -= impact;
                 }
                 // At half health or below the injured texture is shown for the rest of its life.
                 if (Hitpoints <= (MAX_HIT_POINTS * 0.5f))
