@@ -65,7 +65,7 @@ namespace wolfpuff
 		AnimatedQuad spinningAirQuad_, disperseAirQuad_;
 		static int WIND_HORIZONTAL_SPRITE_COUNT = 4;
 		static int WIND_VERTICAL_SPRITE_COUNT = 1;		
-		float disperseAnimationSpeed = 0.3f;
+		float disperseAnimationDuration = 0.3f;
 
 		State         state_;
 		PuffType      type_;
@@ -133,14 +133,14 @@ namespace wolfpuff
 				
 				case PuffType.ICE:
 				particleColor = Blue;
-				disperseAnimationSpeed = 1.0f;
+				disperseAnimationDuration = 1.0f;
 				spinningAirQuad_      = new AnimatedQuad(icecreamWindTexture_, WIND_HORIZONTAL_SPRITE_COUNT, WIND_VERTICAL_SPRITE_COUNT);
 				disperseAirQuad_      = new AnimatedQuad(icecreamDisperseWindTexture_, 3, 3);
 				break;
 				
 				case PuffType.SMELLY:
 				particleColor = Green;
-				disperseAnimationSpeed = 1.0f;
+				disperseAnimationDuration = 1.0f;
 				spinningAirQuad_      = new AnimatedQuad(onionWindTexture_, WIND_HORIZONTAL_SPRITE_COUNT, WIND_VERTICAL_SPRITE_COUNT);
 				disperseAirQuad_      = new AnimatedQuad(onionDisperseWindTexture_, 4, 2);
 				break;
@@ -249,9 +249,9 @@ namespace wolfpuff
 				// triggers no further contacts.
 				physicsBody_.Active = false;
 				
-				// Animation runs for disperseAnimationSpeed seconds, e.g. 0.3 s for fire and
+				// Animation runs for disperseAnimationDuration seconds, e.g. 0.3 s for fire and
 				// normal puffs, 1 s for ice and smelly.
-				disperseAirQuad_.AnimationState += (float)timeElapsed.TotalSeconds / disperseAnimationSpeed;
+				disperseAirQuad_.AnimationState += (float)timeElapsed.TotalSeconds / disperseAnimationDuration;
 				if (disperseAirQuad_.AnimationState >= 1.0f)
 				{
 					destroy = true;
@@ -388,11 +388,11 @@ namespace wolfpuff
 				touchGround        = true;
 				if (we is Pig)
 				{
-					Pig po = (Pig)(we);
+					Pig pig = (Pig)(we);
 					// Damage scales with stored breath, e.g. half storage deals 0.6 of a pig's
 					// maximum hit points; full storage deals 1.2, more than a full pig has.
-					float g = world_.Wolf.LastBreathStored / world_.Wolf.MAX_BREATH_STORAGE * 1.2f * po.MAX_HIT_POINTS;
-					po.Hitpoints -= g; //don't cap it to 0 anymore
+					float damage = world_.Wolf.LastBreathStored / world_.Wolf.MAX_BREATH_STORAGE * 1.2f * pig.MAX_HIT_POINTS;
+					pig.Hitpoints -= damage; //don't cap it to 0 anymore
 				}
 				break;
 			}
