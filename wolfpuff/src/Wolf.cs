@@ -37,7 +37,7 @@ namespace wolfpuff
         static private Texture arrowTexture_;
         private World world_;
         private Quad quad;
-        private Quad animingQuad;
+        private Quad aimingQuad;
         private Quad arrowQuad;
         private AnimatedQuad wolfDieQuad;
 
@@ -93,7 +93,7 @@ namespace wolfpuff
                 }
             }
         }
-        public Vector2 AnimDirection
+        public Vector2 AimDirection
         {
             get
             {
@@ -122,8 +122,8 @@ namespace wolfpuff
             // The blow point must be set before the aiming and arrow quads, because both are
             // placed from it.
             blowPoint_ = new Vector2(x + blowPointRelative.X - 22, y + blowPointRelative.Y - 5);
-            animingQuad = new Quad(aimingTexture_, aimingTexture_.Width, aimingTexture_.Height);
-            animingQuad.Position = new Vector3(blowPoint_.X, y + blowPointRelative.Y - aimingTexture_.Height * 0.56f, 0f);
+            aimingQuad = new Quad(aimingTexture_, aimingTexture_.Width, aimingTexture_.Height);
+            aimingQuad.Position = new Vector3(blowPoint_.X, y + blowPointRelative.Y - aimingTexture_.Height * 0.56f, 0f);
 
             arrowQuad = new Quad(arrowTexture_, arrowTexture_.Width, arrowTexture_.Height);
             arrowQuad.Position = new Vector3(
@@ -163,7 +163,7 @@ namespace wolfpuff
         public Puff CreatePuff()
         {
             puffCount_++;
-            Vector2 puffingDirection = AnimDirection;
+            Vector2 puffingDirection = AimDirection;
             puffingDirection.Normalize();
             puffingDirection *= 1200 * BreathStored / MAX_BREATH_STORAGE;
             PuffType puffType = PuffType;
@@ -281,7 +281,7 @@ namespace wolfpuff
             if (State != WolfState.DYING && State != WolfState.DEAD)
             {
                 world_.DrawQuad(quad);
-                world_.DrawQuad(animingQuad);
+                world_.DrawQuad(aimingQuad);
                 arrowQuad.Rotation = angle_;
                 world_.DrawQuad(arrowQuad);
             }
