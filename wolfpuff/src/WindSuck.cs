@@ -56,9 +56,9 @@ namespace wolfpuff {
                 stage_ = 0.99f;
             }
 
-            int n =(int) (stage_ * TEXTURE_TILES_NUM);
-            int row = n / TEXTURE_HORIZONAL_TILE_NUM;
-            int col = n - row * TEXTURE_HORIZONAL_TILE_NUM;
+            int tileIndex =(int) (stage_ * TEXTURE_TILES_NUM);
+            int row = tileIndex / TEXTURE_HORIZONAL_TILE_NUM;
+            int col = tileIndex - row * TEXTURE_HORIZONAL_TILE_NUM;
             quad.SrcX = col*(1.0f / TEXTURE_HORIZONAL_TILE_NUM);
             quad.SrcY = row*(1.0f / TEXTURE_VERTICAL_TILE_NUM);
             quad.SrcWidth = 1.0f / TEXTURE_HORIZONAL_TILE_NUM;
