@@ -147,17 +147,17 @@ namespace wolfpuff
 			// the turned image stay inside the square.
 			if (Rotation != 0.0f)
 			{
-				float temp = Math.Max(w, h) * 1.5f;
-				x = X + w / 2 - temp / 2;
-				y = Y + h / 2 - temp / 2;
+				float squareSize = Math.Max(w, h) * 1.5f;
+				x = X + w / 2 - squareSize / 2;
+				y = Y + h / 2 - squareSize / 2;
 
 				float realx = x;
 				float realy = y;
 
-				w = temp;
-				h = temp;
+				w = squareSize;
+				h = squareSize;
 
-				ToolKit.Graphics.DrawTexture(texture_, (int)x, (int)y, (int)w, (int)h, 0.0f, 0.0f, (int)w, (int)h, Color.White, Rotation, new Vector2((int)((temp / 2) - (x - realx)), (int)((temp / 2) - (y - realy))), GraphicsSystem.FlipFx.None);
+				ToolKit.Graphics.DrawTexture(texture_, (int)x, (int)y, (int)w, (int)h, 0.0f, 0.0f, (int)w, (int)h, Color.White, Rotation, new Vector2((int)((squareSize / 2) - (x - realx)), (int)((squareSize / 2) - (y - realy))), GraphicsSystem.FlipFx.None);
 			}
 		}
 
@@ -180,18 +180,18 @@ namespace wolfpuff
 					
 					// A 40x20 texture gives a 60x60 square, shifted up and left so that its centre
 					// matches the texture's centre.
-					float temp = Math.Max(textureWidth, textureHeight) * 1.5f;
+					float squareSize = Math.Max(textureWidth, textureHeight) * 1.5f;
 
-					float x = X + textureWidth / 2 - temp / 2 + (Width - textureWidth) / 2;
-					float y = Y + textureHeight / 2 - temp / 2 + (Height - textureHeight) / 2;
+					float x = X + textureWidth / 2 - squareSize / 2 + (Width - textureWidth) / 2;
+					float y = Y + textureHeight / 2 - squareSize / 2 + (Height - textureHeight) / 2;
 
 					float realx = x;
 					float realy = y;
 
-					float w = temp;
-					float h = temp;
+					float w = squareSize;
+					float h = squareSize;
 
-					ToolKit.Graphics.DrawTexture(Texture, (int)x, (int)y, (int)w, (int)h, 0.0f, 0.0f, (int)textureWidth, (int)textureHeight, Color.White, Rotation, new Vector2((int)((temp / 2) - (x - realx)), (int)((temp / 2) - (y - realy))), GraphicsSystem.FlipFx.None, 0.5f);
+					ToolKit.Graphics.DrawTexture(Texture, (int)x, (int)y, (int)w, (int)h, 0.0f, 0.0f, (int)textureWidth, (int)textureHeight, Color.White, Rotation, new Vector2((int)((squareSize / 2) - (x - realx)), (int)((squareSize / 2) - (y - realy))), GraphicsSystem.FlipFx.None, 0.5f);
 					return;
 				}
 
