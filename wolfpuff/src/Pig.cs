@@ -164,7 +164,7 @@ namespace wolfpuff
             if (OnFlame)
             {
                 // Burning drains 50 hitpoints per second, e.g. a full 100 lasts two seconds.
-                Hitpoints -= (float)PhysicsSimulator.LastUpdateTime * (float)50;   // 火烧
+                Hitpoints -= PhysicsSimulator.LastUpdateTime * 50;   // 火烧
                 flameQuad.AnimationState += (float)(timeElapsed.TotalSeconds * 5);  // 改变动画状态，让火苗动起来
             }
 
@@ -172,7 +172,7 @@ namespace wolfpuff
             if (Hitpoints <= 0 && state == PigState.ALIVE)
             {
                 state = PigState.DYING;
-                int score = (int)5000;
+                int score = 5000;
                 world_.AddTextRiser(new Vector3(Position.X, Position.Y - Type.NormalTexture.Height, 0), string.Format("{0}", score));
                 world_.Score += score;
                 AudioManager.PlayPain();
@@ -239,10 +239,10 @@ namespace wolfpuff
             {
                 // Damage equals the combined velocity along the contact normal; only parts,
                 // explosion pieces, the ground, or any puff on a frozen pig hurt.
-                float fl = Math.Abs(Vector2.Dot(we.LinearVelocity + this.LinearVelocity, normal));
-                if (fl > 0)
+                float impact = Math.Abs(Vector2.Dot(we.LinearVelocity + this.LinearVelocity, normal));
+                if (impact > 0)
                 {
-                    Hitpoints -= fl;
+                    Hitpoints -= impact;
                 }
                 // At half health or below the injured texture is shown for the rest of its life.
                 if (Hitpoints <= (MAX_HIT_POINTS * 0.5f))
