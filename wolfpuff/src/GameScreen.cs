@@ -1061,27 +1061,27 @@ namespace wolfpuff
                 // The +1 keeps each duration at least 1 ms, so the velocity division below cannot
                 // divide by zero. OnMouseDown sets lastMouseMoveTime 10 ms in the past, so the
                 // first move after touch-down counts at least 10 ms.
-                int duration = (int)((float)(System.Environment.TickCount - lastMouseMoveTime + 1));
+                int duration = System.Environment.TickCount - lastMouseMoveTime + 1;
                 mouseMoveDistList.Add(e.DeltaX);
                 mouseMoveDurationList.Add(duration);
                 totalIntervalMouseMoveDist += e.DeltaX;
-                totalMouseMoveInterval += (float)duration;
+                totalMouseMoveInterval += duration;
 
                 // Keeps roughly the last 200 ms of drag samples as a sliding window. One oldest
                 // sample is dropped per move, and at least one is always kept, so the fling
                 // velocity reflects the end of the drag, not its start.
                 if (totalMouseMoveInterval > 200 && mouseMoveDurationList.Count > 1)
                 {
-                    totalMouseMoveInterval -= (float)mouseMoveDurationList[0];
+                    totalMouseMoveInterval -= mouseMoveDurationList[0];
                     mouseMoveDurationList.RemoveAt(0);
-                    totalIntervalMouseMoveDist -= (float)mouseMoveDistList[0];
+                    totalIntervalMouseMoveDist -= mouseMoveDistList[0];
                     mouseMoveDistList.RemoveAt(0);
                 }
 
                 // Velocity is in pixels per second: for example 60 px over 150 ms gives 60 / 0.15
                 // = 400. totalMouseMoveInterval is never zero here because every duration is at
                 // least 1 ms.
-                mouseMoveVelocity_ = (float)(totalIntervalMouseMoveDist / ((float)totalMouseMoveInterval / 1000));
+                mouseMoveVelocity_ = totalIntervalMouseMoveDist / (totalMouseMoveInterval / 1000);
                 lastMouseMoveTime = System.Environment.TickCount;
                 #endregion Move the map screen
             }
