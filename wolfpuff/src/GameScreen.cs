@@ -789,7 +789,6 @@ namespace wolfpuff
             }
             if (playerWin)
             {
-                bool isLastLevel = false;
                 if (CtrlMode == ControlMode.Blow)
                 {
                     LevelSelectScreen.Instance.CurrentLevel.HasBlowBadge = true;
