@@ -494,8 +494,8 @@ namespace wolfpuff
             // stays clickable.
             if (world_.Wolf.BonusPuffs.Count != bonusPuffOptionBtns.Count)
             {
-                // Old Position
-                int oldPosition = bonusPuffOptionBtns.Count;
+                // Old count
+                int oldButtonCount = bonusPuffOptionBtns.Count;
 
                 // Clear previous buttons
                 foreach (UIOptionButton optionBtn in bonusPuffOptionBtns)
@@ -511,34 +511,34 @@ namespace wolfpuff
                     CheckFirstTimePuff(world_.Wolf.BonusPuffs[i]);
 
                 TextureElement icon;
-                TextureElement bg;
+                TextureElement selectedIcon;
                     switch (world_.Wolf.BonusPuffs[i])
                     {
                         case PuffType.FIRE:
                             icon = chillyBtnTexture;
-                            bg = chillySelectedBtnTexture;
+                            selectedIcon = chillySelectedBtnTexture;
 							break;
                         case PuffType.ICE:
                             icon = icecreamBtnTexture;
-                            bg = icecreamSelectedBtnTexture;
+                            selectedIcon = icecreamSelectedBtnTexture;
 							break;
                         case PuffType.SMELLY:
                             icon = onionBtnTexture;
-                            bg= onionSelectedBtnTexture;
+                            selectedIcon= onionSelectedBtnTexture;
 							break;
                         default:
                             icon = chillyBtnTexture;
-                            bg = chillySelectedBtnTexture;
+                            selectedIcon = chillySelectedBtnTexture;
 							break;
                     }
 
                     // Add option buttons
-                    UIOptionButton optionBtn = new UIOptionButton(icon, bg, wolfPowerupBtnGrp); 
+                    UIOptionButton optionBtn = new UIOptionButton(icon, selectedIcon, wolfPowerupBtnGrp); 
 		    
                     // Only buttons at indices past the old count are newly gained. They get a
                     // random start delay of up to 500 and 10 jumps, so fresh power-ups draw
                     // attention.
-                    if (i >= oldPosition)
+                    if (i >= oldButtonCount)
                     {
                         optionBtn.jumpCounter = MathHelper.RandomFloat() * 500.0f;
                         optionBtn.jumpTimes = 10;
