@@ -335,9 +335,9 @@ namespace wolfpuff
             
             // More than five levels use two rows, and the second row takes the remainder. With one
             // row, the row is shifted down by half a row plus gap: 87 + (93 + 40) / 2 = 153.
-            int NumOfColumn = (pages_[CurrentPageNumber].NumOfLevels > 5) ? 2 : 1;
+            int numOfRows = (pages_[CurrentPageNumber].NumOfLevels > 5) ? 2 : 1;
 
-            int numInColumn = (int)Math.Ceiling((double)pages_[CurrentPageNumber].NumOfLevels / NumOfColumn);
+            int numInRow = (int)Math.Ceiling((double)pages_[CurrentPageNumber].NumOfLevels / numOfRows);
             int width = 96;
             int height = 93;
 
@@ -346,25 +346,25 @@ namespace wolfpuff
 
             // This centres the row horizontally. With a ScreenWidth of 800, five buttons span 5*96
             // + 4*40 = 640 px and start at x = 80.
-            int startPosX = (Graphics.ScreenWidth - (width * numInColumn + gapX * (numInColumn - 1))) / 2;
+            int startPosX = (Graphics.ScreenWidth - (width * numInRow + gapX * (numInRow - 1))) / 2;
             int startPosY = 87;
-            if (NumOfColumn == 1)
+            if (numOfRows == 1)
                 startPosY += (height + gapX) / 2;
 
-            for (int i = 0; i < numInColumn; ++i)
+            for (int i = 0; i < numInRow; ++i)
             {
                 int posX = startPosX + i * (width + gapX);
                 levelButtons_[i].Position = new Vector2(posX, startPosY);
             }
-            if (NumOfColumn > 1)
+            if (numOfRows > 1)
             {
-                int numInSecondColumn = (pages_[CurrentPageNumber].NumOfLevels - numInColumn);
-                startPosX = (Graphics.ScreenWidth - (width * numInSecondColumn + gapX * (numInSecondColumn - 1))) / 2;
+                int numInSecondRow = (pages_[CurrentPageNumber].NumOfLevels - numInRow);
+                startPosX = (Graphics.ScreenWidth - (width * numInSecondRow + gapX * (numInSecondRow - 1))) / 2;
                 startPosY = startPosY + height + gapY;
-                for (int i = 0; i < numInSecondColumn; ++i)
+                for (int i = 0; i < numInSecondRow; ++i)
                 {
                     int posX = startPosX + i * (width + gapX);
-                    levelButtons_[i + numInColumn].Position = new Vector2(posX, startPosY);
+                    levelButtons_[i + numInRow].Position = new Vector2(posX, startPosY);
                 }
             }
         }
