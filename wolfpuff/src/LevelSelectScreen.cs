@@ -73,10 +73,10 @@ namespace wolfpuff
         #region Constructor
         public LevelSelectScreen()        
         {
-            string Working = Path.Combine(ApplicationBase.Path, "Level");
+            string levelFolder = Path.Combine(ApplicationBase.Path, "Level");
 
             List<string> directories = new List<string>();
-            foreach (string directory in Directory.GetDirectories(Working))
+            foreach (string directory in Directory.GetDirectories(levelFolder))
             {
                 Match testtitle = Regex.Match(Path.GetFileName(directory), @"^\d+_.*");
                 if (testtitle.Success)
