@@ -269,7 +269,7 @@ namespace wolfpuff
 				CreateContextMenuItem("Select Levels", moreMenu).Click
 					+= delegate(object o, EventArgs e)
 						{
-							WolfGameApplication.Instance.SetScreen(LevelSelectScreen.Instance as ScreenBase);
+							WolfGameApplication.Instance.SetScreen(LevelSelectScreen.Instance);
 						};
 				CreateContextMenuItem("Settings", moreMenu).Click
 					+= delegate(object o, EventArgs e)
@@ -290,7 +290,7 @@ namespace wolfpuff
 				CreateContextMenuItem("View Credits", moreMenu).Click
 					+= delegate(object o, EventArgs e)
 						{
-							WolfGameApplication.Instance.SetScreen(CreditsScreen.Instance as ScreenBase);
+							WolfGameApplication.Instance.SetScreen(CreditsScreen.Instance);
 						};
 				CreateContextMenuItem("Generate all level screenshots", moreMenu).Click
 					+= delegate(object o, EventArgs e)
@@ -335,7 +335,7 @@ namespace wolfpuff
 					// Places the camera 750 units to the left of the right-most object so the shot
 					// frames the structure. For example, an object at 2000 puts the camera at
 					// 1250.
-					world_.CameraPos = new Vector3((float)world_.CalculateRightMostObjectPosition()-750.0f, oldCameraPos.Y, oldCameraPos.Z);
+					world_.CameraPos = new Vector3(world_.CalculateRightMostObjectPosition()-750.0f, oldCameraPos.Y, oldCameraPos.Z);
 
 					SaveScreenShot(fileName);
 
@@ -793,7 +793,7 @@ namespace wolfpuff
 		{
 			// Steps through the four puff types in enum order and wraps back to the first after
 			// the fourth. This relies on PuffType having exactly four values, numbered 0 to 3.
-			btn.BonusPuff = (PuffType)btn.BonusPuff + 1;
+			btn.BonusPuff = btn.BonusPuff + 1;
 			btn.BonusPuff = (PuffType)((int)btn.BonusPuff % 4);
 
 			UpdateBonusPuffBtnPic(btn);
@@ -1049,7 +1049,7 @@ namespace wolfpuff
 			{
 				Vector3 oldCameraPos = world_.CameraPos;
 
-				world_.CameraPos = new Vector3((float)world_.CalculateRightMostObjectPosition() - 750.0f, oldCameraPos.Y, oldCameraPos.Z);
+				world_.CameraPos = new Vector3(world_.CalculateRightMostObjectPosition() - 750.0f, oldCameraPos.Y, oldCameraPos.Z);
 
 				SaveScreenShot(fileName);
 
