@@ -1180,19 +1180,19 @@ namespace wolfpuff
 						SelectedBody.Position = new Vector2(400.0f, SelectedBody.Position.Y);
 					}
 
-					// Despite its name, this holds the largest vertex Y, which is the lowest point
+					// This holds the largest vertex Y, which is the lowest point
 					// when Y increases downward. If that point is below ground, the body is raised
 					// by the overlap plus its DistanceToGround.
-					float vertexMinY = 0.0f;
+					float vertexMaxY = 0.0f;
 					for (int i = 0; i < SelectedBody.PhysicsBody.GetVertexCount(); i++)
 					{
-						vertexMinY = Math.Max(vertexMinY, SelectedBody.PhysicsBody.GetVertex(i).Y);
+						vertexMaxY = Math.Max(vertexMaxY, SelectedBody.PhysicsBody.GetVertex(i).Y);
 					}
 
-					if (vertexMinY > World.GroundLevel)
+					if (vertexMaxY > World.GroundLevel)
 					{
 						Vector2 p = SelectedBody.Position;
-						p.Y -= (vertexMinY - World.GroundLevel);
+						p.Y -= (vertexMaxY - World.GroundLevel);
 						p.Y -= SelectedBody.DistanceToGround;
 
 						SelectedBody.Position = p;
