@@ -744,11 +744,11 @@ namespace wolfpuff
 
 			// A new TextureElement is made from the pig texture so that rotating the button
 			// picture does not rotate the shared pig texture.
-			TextureElement temp = new TextureElement(selectedPigType.NormalTexture);
-			temp.DrawRotated = true;
+			TextureElement tempPig = new TextureElement(selectedPigType.NormalTexture);
+			tempPig.DrawRotated = true;
 
 			placePigBtn.RemoveTexture("pic");
-			placePigBtn.AddTexture("pic", temp);
+			placePigBtn.AddTexture("pic", tempPig);
 
 			// Re-applies the current rotation to the new pictures. UpdateUIRotation requires every
 			// placement button to already have a "pic" texture.
@@ -987,9 +987,9 @@ namespace wolfpuff
 				if (currentSaveFile_ != null)
 				{
 					System.IO.FileInfo info = new System.IO.FileInfo(currentSaveFile_);
-					string temp = info.Directory != null ? info.Directory.Name + "\\" : "";
+					string dirPrefix = info.Directory != null ? info.Directory.Name + "\\" : "";
 
-					ToolKit.Graphics.DrawText(temp + info.Name, Color.White, FontManager.Instance.NumberFont, 500, 0);
+					ToolKit.Graphics.DrawText(dirPrefix + info.Name, Color.White, FontManager.Instance.NumberFont, 500, 0);
 				}
 
 				ToolKit.Graphics.DrawLine(Color.White, 0, 470, 800, 470, 3);
@@ -1118,8 +1118,8 @@ namespace wolfpuff
 		{
 			if (!simulateLevel_)
 			{
-				bool ret = currentUI_.OnMouseDown(e);
-				ret |= uiMain_.OnMouseDown(e);
+				bool handledByUI = currentUI_.OnMouseDown(e);
+				handledByUI |= uiMain_.OnMouseDown(e);
 				
 				world_.AutoFocus = false;
 
@@ -1130,7 +1130,7 @@ namespace wolfpuff
 				Vector3 pos = world_.ScreenToWorld(new Vector3(e.X, e.Y, 0));
 				// Hit-testing is skipped while a body is being dragged or when a UI element took
 				// the tap.
-				if (!moveSelectedBody_ && !ret)
+				if (!moveSelectedBody_ && !handledByUI)
 				{
 					SelectedBody = world_.GetEntityAt(new Vector2(pos.X, pos.Y));
 				}
