@@ -494,8 +494,8 @@ namespace wolfpuff
             // stays clickable.
             if (world_.Wolf.BonusPuffs.Count != bonusPuffOptionBtns.Count)
             {
-                // Old Position
-                int oldPosition = bonusPuffOptionBtns.Count;
+                // Old count
+                int oldButtonCount = bonusPuffOptionBtns.Count;
 
                 // Clear previous buttons
                 foreach (UIOptionButton optionBtn in bonusPuffOptionBtns)
@@ -511,34 +511,34 @@ namespace wolfpuff
                     CheckFirstTimePuff(world_.Wolf.BonusPuffs[i]);
 
                 TextureElement icon;
-                TextureElement bg;
+                TextureElement selectedIcon;
                     switch (world_.Wolf.BonusPuffs[i])
                     {
                         case PuffType.FIRE:
                             icon = chillyBtnTexture;
-                            bg = chillySelectedBtnTexture;
+                            selectedIcon = chillySelectedBtnTexture;
 							break;
                         case PuffType.ICE:
                             icon = icecreamBtnTexture;
-                            bg = icecreamSelectedBtnTexture;
+                            selectedIcon = icecreamSelectedBtnTexture;
 							break;
                         case PuffType.SMELLY:
                             icon = onionBtnTexture;
-                            bg= onionSelectedBtnTexture;
+                            selectedIcon= onionSelectedBtnTexture;
 							break;
                         default:
                             icon = chillyBtnTexture;
-                            bg = chillySelectedBtnTexture;
+                            selectedIcon = chillySelectedBtnTexture;
 							break;
                     }
 
                     // Add option buttons
-                    UIOptionButton optionBtn = new UIOptionButton(icon, bg, wolfPowerupBtnGrp); 
+                    UIOptionButton optionBtn = new UIOptionButton(icon, selectedIcon, wolfPowerupBtnGrp); 
 		    
                     // Only buttons at indices past the old count are newly gained. They get a
                     // random start delay of up to 500 and 10 jumps, so fresh power-ups draw
                     // attention.
-                    if (i >= oldPosition)
+                    if (i >= oldButtonCount)
                     {
                         optionBtn.jumpCounter = MathHelper.RandomFloat() * 500.0f;
                         optionBtn.jumpTimes = 10;
@@ -789,7 +789,6 @@ namespace wolfpuff
             }
             if (playerWin)
             {
-                bool isLastLevel = false;
                 if (CtrlMode == ControlMode.Blow)
                 {
                     LevelSelectScreen.Instance.CurrentLevel.HasBlowBadge = true;
@@ -1061,27 +1060,27 @@ namespace wolfpuff
                 // The +1 keeps each duration at least 1 ms, so the velocity division below cannot
                 // divide by zero. OnMouseDown sets lastMouseMoveTime 10 ms in the past, so the
                 // first move after touch-down counts at least 10 ms.
-                int duration = (int)((float)(System.Environment.TickCount - lastMouseMoveTime + 1));
+                int duration = System.Environment.TickCount - lastMouseMoveTime + 1;
                 mouseMoveDistList.Add(e.DeltaX);
                 mouseMoveDurationList.Add(duration);
                 totalIntervalMouseMoveDist += e.DeltaX;
-                totalMouseMoveInterval += (float)duration;
+                totalMouseMoveInterval += duration;
 
                 // Keeps roughly the last 200 ms of drag samples as a sliding window. One oldest
                 // sample is dropped per move, and at least one is always kept, so the fling
                 // velocity reflects the end of the drag, not its start.
                 if (totalMouseMoveInterval > 200 && mouseMoveDurationList.Count > 1)
                 {
-                    totalMouseMoveInterval -= (float)mouseMoveDurationList[0];
+                    totalMouseMoveInterval -= mouseMoveDurationList[0];
                     mouseMoveDurationList.RemoveAt(0);
-                    totalIntervalMouseMoveDist -= (float)mouseMoveDistList[0];
+                    totalIntervalMouseMoveDist -= mouseMoveDistList[0];
                     mouseMoveDistList.RemoveAt(0);
                 }
 
                 // Velocity is in pixels per second: for example 60 px over 150 ms gives 60 / 0.15
                 // = 400. totalMouseMoveInterval is never zero here because every duration is at
                 // least 1 ms.
-                mouseMoveVelocity_ = (float)(totalIntervalMouseMoveDist / ((float)totalMouseMoveInterval / 1000));
+                mouseMoveVelocity_ = totalIntervalMouseMoveDist / (totalMouseMoveInterval / 1000);
                 lastMouseMoveTime = System.Environment.TickCount;
                 #endregion Move the map screen
             }

@@ -269,7 +269,7 @@ namespace wolfpuff
 				CreateContextMenuItem("Select Levels", moreMenu).Click
 					+= delegate(object o, EventArgs e)
 						{
-							WolfGameApplication.Instance.SetScreen(LevelSelectScreen.Instance as ScreenBase);
+							WolfGameApplication.Instance.SetScreen(LevelSelectScreen.Instance);
 						};
 				CreateContextMenuItem("Settings", moreMenu).Click
 					+= delegate(object o, EventArgs e)
@@ -290,7 +290,7 @@ namespace wolfpuff
 				CreateContextMenuItem("View Credits", moreMenu).Click
 					+= delegate(object o, EventArgs e)
 						{
-							WolfGameApplication.Instance.SetScreen(CreditsScreen.Instance as ScreenBase);
+							WolfGameApplication.Instance.SetScreen(CreditsScreen.Instance);
 						};
 				CreateContextMenuItem("Generate all level screenshots", moreMenu).Click
 					+= delegate(object o, EventArgs e)
@@ -335,7 +335,7 @@ namespace wolfpuff
 					// Places the camera 750 units to the left of the right-most object so the shot
 					// frames the structure. For example, an object at 2000 puts the camera at
 					// 1250.
-					world_.CameraPos = new Vector3((float)world_.CalculateRightMostObjectPosition()-750.0f, oldCameraPos.Y, oldCameraPos.Z);
+					world_.CameraPos = new Vector3(world_.CalculateRightMostObjectPosition()-750.0f, oldCameraPos.Y, oldCameraPos.Z);
 
 					SaveScreenShot(fileName);
 
@@ -744,11 +744,11 @@ namespace wolfpuff
 
 			// A new TextureElement is made from the pig texture so that rotating the button
 			// picture does not rotate the shared pig texture.
-			TextureElement temp = new TextureElement(selectedPigType.NormalTexture);
-			temp.DrawRotated = true;
+			TextureElement tempPig = new TextureElement(selectedPigType.NormalTexture);
+			tempPig.DrawRotated = true;
 
 			placePigBtn.RemoveTexture("pic");
-			placePigBtn.AddTexture("pic", temp);
+			placePigBtn.AddTexture("pic", tempPig);
 
 			// Re-applies the current rotation to the new pictures. UpdateUIRotation requires every
 			// placement button to already have a "pic" texture.
@@ -793,7 +793,7 @@ namespace wolfpuff
 		{
 			// Steps through the four puff types in enum order and wraps back to the first after
 			// the fourth. This relies on PuffType having exactly four values, numbered 0 to 3.
-			btn.BonusPuff = (PuffType)btn.BonusPuff + 1;
+			btn.BonusPuff = btn.BonusPuff + 1;
 			btn.BonusPuff = (PuffType)((int)btn.BonusPuff % 4);
 
 			UpdateBonusPuffBtnPic(btn);
@@ -987,9 +987,9 @@ namespace wolfpuff
 				if (currentSaveFile_ != null)
 				{
 					System.IO.FileInfo info = new System.IO.FileInfo(currentSaveFile_);
-					string temp = info.Directory != null ? info.Directory.Name + "\\" : "";
+					string dirPrefix = info.Directory != null ? info.Directory.Name + "\\" : "";
 
-					ToolKit.Graphics.DrawText(temp + info.Name, Color.White, FontManager.Instance.NumberFont, 500, 0);
+					ToolKit.Graphics.DrawText(dirPrefix + info.Name, Color.White, FontManager.Instance.NumberFont, 500, 0);
 				}
 
 				ToolKit.Graphics.DrawLine(Color.White, 0, 470, 800, 470, 3);
@@ -1049,7 +1049,7 @@ namespace wolfpuff
 			{
 				Vector3 oldCameraPos = world_.CameraPos;
 
-				world_.CameraPos = new Vector3((float)world_.CalculateRightMostObjectPosition() - 750.0f, oldCameraPos.Y, oldCameraPos.Z);
+				world_.CameraPos = new Vector3(world_.CalculateRightMostObjectPosition() - 750.0f, oldCameraPos.Y, oldCameraPos.Z);
 
 				SaveScreenShot(fileName);
 
@@ -1118,8 +1118,8 @@ namespace wolfpuff
 		{
 			if (!simulateLevel_)
 			{
-				bool ret = currentUI_.OnMouseDown(e);
-				ret |= uiMain_.OnMouseDown(e);
+				bool handledByUI = currentUI_.OnMouseDown(e);
+				handledByUI |= uiMain_.OnMouseDown(e);
 				
 				world_.AutoFocus = false;
 
@@ -1130,7 +1130,7 @@ namespace wolfpuff
 				Vector3 pos = world_.ScreenToWorld(new Vector3(e.X, e.Y, 0));
 				// Hit-testing is skipped while a body is being dragged or when a UI element took
 				// the tap.
-				if (!moveSelectedBody_ && !ret)
+				if (!moveSelectedBody_ && !handledByUI)
 				{
 					SelectedBody = world_.GetEntityAt(new Vector2(pos.X, pos.Y));
 				}
@@ -1180,19 +1180,19 @@ namespace wolfpuff
 						SelectedBody.Position = new Vector2(400.0f, SelectedBody.Position.Y);
 					}
 
-					// Despite its name, this holds the largest vertex Y, which is the lowest point
+					// This holds the largest vertex Y, which is the lowest point
 					// when Y increases downward. If that point is below ground, the body is raised
 					// by the overlap plus its DistanceToGround.
-					float vertexMinY = 0.0f;
+					float vertexMaxY = 0.0f;
 					for (int i = 0; i < SelectedBody.PhysicsBody.GetVertexCount(); i++)
 					{
-						vertexMinY = Math.Max(vertexMinY, SelectedBody.PhysicsBody.GetVertex(i).Y);
+						vertexMaxY = Math.Max(vertexMaxY, SelectedBody.PhysicsBody.GetVertex(i).Y);
 					}
 
-					if (vertexMinY > World.GroundLevel)
+					if (vertexMaxY > World.GroundLevel)
 					{
 						Vector2 p = SelectedBody.Position;
-						p.Y -= (vertexMinY - World.GroundLevel);
+						p.Y -= (vertexMaxY - World.GroundLevel);
 						p.Y -= SelectedBody.DistanceToGround;
 
 						SelectedBody.Position = p;
