@@ -57,8 +57,8 @@ namespace wolfpuff
                 FadeTimer -= (float)timeElapsed.TotalSeconds;
                 // Overlay alpha follows remaining fade time, e.g. 0.5 of a 1 second fade gives
                 // 127; it fades from black to clear.
-                byte color = (byte)(MathHelper.Clamp(FadeTimer / MaxFadeTimer, 0, 1) * 255);
-                Graphics.FillRectangle(new Color((byte)0, (byte)0, (byte)0, (byte)color), 0, 0, Graphics.ScreenWidth, Graphics.ScreenHeight);
+                byte alpha = (byte)(MathHelper.Clamp(FadeTimer / MaxFadeTimer, 0, 1) * 255);
+                Graphics.FillRectangle(new Color(0, 0, 0, alpha), 0, 0, Graphics.ScreenWidth, Graphics.ScreenHeight);
             }
         }
 
