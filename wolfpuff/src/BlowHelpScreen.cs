@@ -16,7 +16,7 @@ namespace wolfpuff
         public override void Draw(TimeSpan timeElapsed)
         {
             base.Draw(timeElapsed);
-            ToolKit.Graphics.DrawText("BLOWING MODE", Screen.purple, Screen.textFont, 270, 90);
+            ToolKit.Graphics.DrawText("BLOWING MODE", Screen.gold, Screen.textFont, 270, 90);
         }
     }
 }

@@ -86,8 +86,8 @@ namespace wolfpuff
             base.Draw(timeElapsed);
 
             // Draw score
-            ToolKit.Graphics.DrawText("HIGHSCORE: " + highScore_, purple, textFont, 240, 30);
-            ToolKit.Graphics.DrawText("SCORE: " + score_, purple, textFont, 240, 70);
+            ToolKit.Graphics.DrawText("HIGHSCORE: " + highScore_, gold, textFont, 240, 30);
+            ToolKit.Graphics.DrawText("SCORE: " + score_, gold, textFont, 240, 70);
         }
 
         public override void Update(TimeSpan timeElapsed)

@@ -64,7 +64,7 @@ namespace wolfpuff {
 		public override void Draw(TimeSpan timeElapsed) {
 			base.Draw (timeElapsed);
 
-			Graphics.DrawText("Choose your play mode",Screen.purple ,Screen.textFont, 408, 95, FontAlignment.Center);
+			Graphics.DrawText("Choose your play mode",Screen.gold ,Screen.textFont, 408, 95, FontAlignment.Center);
 		}
 
         public override void Update(TimeSpan timeElapsed) {

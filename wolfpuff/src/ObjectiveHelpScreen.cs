@@ -17,7 +17,7 @@ namespace wolfpuff
         {
             base.Draw(timeElapsed);
             // The title is centred at x = 408 over the help image drawn by the base class.
-            ToolKit.Graphics.DrawText("Objective", purple, textFont, 408, 95, FontAlignment.Center);
+            ToolKit.Graphics.DrawText("Objective", gold, textFont, 408, 95, FontAlignment.Center);
         }
     }
 }

@@ -107,7 +107,7 @@ namespace wolfpuff
         }
 
         protected static Color darkPurple = new Color(135, 48, 129);
-        protected static Color purple = new Color(253, 221, 64);
+        protected static Color gold = new Color(253, 221, 64);
         protected static Color yellow = new Color(252, 243, 0);
     }
 }

@@ -20,7 +20,7 @@ namespace wolfpuff
         {
             base.Draw(timeElapsed);
 
-            ToolKit.Graphics.DrawText("TAPPING MODE", Screen.purple, Screen.textFont, 270, 90);
+            ToolKit.Graphics.DrawText("TAPPING MODE", Screen.gold, Screen.textFont, 270, 90);
         }
     }
 }

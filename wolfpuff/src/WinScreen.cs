@@ -86,10 +86,10 @@ namespace wolfpuff {
             base.Draw(timeElapsed);
 
             //draw highscore amount
-            Graphics.DrawText("HIGHSCORE: " + highScore_, Screen.purple, Screen.textFont,   240,30 );
+            Graphics.DrawText("HIGHSCORE: " + highScore_, Screen.gold, Screen.textFont,   240,30 );
 
             //draw score amount
-            Graphics.DrawText("SCORE: " + score_, Screen.purple, Screen.textFont,  240, 70 );
+            Graphics.DrawText("SCORE: " + score_, Screen.gold, Screen.textFont,  240, 70 );
 
             //draw current level meats
             for (int i = LevelSelectScreen.Instance.CurrentLevel.MeatEarned; i > 0; i--) {
