@@ -96,20 +96,20 @@ namespace wolfpuff
             {
                 // The first help page depends on the current control mode; the pages after it are
                 // always the same.
-                HelpScreenSequence s = new HelpScreenSequence();
+                HelpScreenSequence helpSequence = new HelpScreenSequence();
                 if (GameScreen.Instance.CtrlMode == GameScreen.ControlMode.Tap)
                 {
-                    s.AddHelpScreen(TapHelpScreen.Instance);
+                    helpSequence.AddHelpScreen(TapHelpScreen.Instance);
                 }
                 else
                 {
-                    s.AddHelpScreen(BlowHelpScreen.Instance);
+                    helpSequence.AddHelpScreen(BlowHelpScreen.Instance);
                 }
-                s.AddHelpScreen(ObjectiveHelpScreen.Instance);
-                s.AddHelpScreen(UIHelpScreen.Instance);
-                s.AddHelpScreen(WindHelpScreen.Instance);
-                s.AddHelpScreen(FireHelpScreen.Instance);
-                HelpScreen.Show(s);
+                helpSequence.AddHelpScreen(ObjectiveHelpScreen.Instance);
+                helpSequence.AddHelpScreen(UIHelpScreen.Instance);
+                helpSequence.AddHelpScreen(WindHelpScreen.Instance);
+                helpSequence.AddHelpScreen(FireHelpScreen.Instance);
+                HelpScreen.Show(helpSequence);
             };
             // Restart
             CreateButton("restart.png", "restart-click.png",//restart
