@@ -137,9 +137,9 @@ namespace MSound
 
 		public void          Stop(int Id)     
 		{
-			if (mPlayList.ContainsKey((int)Id))
+			if (mPlayList.ContainsKey(Id))
 			{
-				mPlayList[(int)Id].StopPlaying();
+				mPlayList[Id].StopPlaying();
 			}
 		}
 		
