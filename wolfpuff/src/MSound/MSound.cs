@@ -24,11 +24,11 @@ namespace MSound
 		{
 			if (!mPlayList.ContainsKey(Id))
 			{
-				WavFile tmp = new WavFile();
-				Wave.MMSYSERR e = tmp.Load(Filename);
+				WavFile wavFile = new WavFile();
+				Wave.MMSYSERR e = wavFile.Load(Filename);
 				if (e == Wave.MMSYSERR.NOERROR)
 				{
-					mPlayList.Add(Id, tmp);
+					mPlayList.Add(Id, wavFile);
 				}
 				return e;
 			}
