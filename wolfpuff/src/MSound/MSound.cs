@@ -387,7 +387,7 @@ namespace MSound
 
 			// Starts at WAIT_OBJECT_0 so the first pass plays at once; later passes play only when
 			// the wait reports the event, not on a timeout.
-			Int32 uiRet = 0;
+			Int32 uiRet = WAIT_OBJECT_0;
 			mThreadExitEvent.Reset();
 
 			while (mbPlaying)
