@@ -387,17 +387,17 @@ namespace MSound
 
 			// Starts at WAIT_OBJECT_0 so the first pass plays at once; later passes play only when
 			// the wait reports the event, not on a timeout.
-			Int32 uiRet = WAIT_OBJECT_0;
+			Int32 waitResult = WAIT_OBJECT_0;
 			mThreadExitEvent.Reset();
 
 			while (mbPlaying)
 			{
-				if (uiRet == WAIT_OBJECT_0)
+				if (waitResult == WAIT_OBJECT_0)
 				{
 					SndPlayAsync(mSound, 0);
 				}
 
-				uiRet = WaitForSingleObject(soundEvent, 1000);
+				waitResult = WaitForSingleObject(soundEvent, 1000);
 			}
 			mbPlaying = false;
 			mThreadExitEvent.Set();
