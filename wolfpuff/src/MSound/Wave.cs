@@ -91,12 +91,12 @@ public class Wave
         /// </summary>
         public void Write(BinaryWriter wrtr)
         {
-            wrtr.Write((UInt16)wFormatTag);
-            wrtr.Write((UInt16)nChannels);
-            wrtr.Write((UInt32)nSamplesPerSec);
-            wrtr.Write((UInt32)nAvgBytesPerSec);
-            wrtr.Write((UInt16)nBlockAlign);
-            wrtr.Write((UInt16)wBitsPerSample);
+            wrtr.Write(wFormatTag);
+            wrtr.Write(nChannels);
+            wrtr.Write(nSamplesPerSec);
+            wrtr.Write(nAvgBytesPerSec);
+            wrtr.Write(nBlockAlign);
+            wrtr.Write(wBitsPerSample);
         }
     }
 
