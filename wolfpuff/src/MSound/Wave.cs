@@ -130,19 +130,19 @@ public class Wave
         /// </summary>
         public MMSYSERR Read(BinaryReader rdr, uint readLength, int align)
         {
-            uint surplus = readLength;
-            if ((surplus % align) != 0)
-                surplus += (uint)(align -(surplus % align));
-            if (lpData != IntPtr.Zero && dwBufferLength < surplus)
+            uint paddedLength = readLength;
+            if ((paddedLength % align) != 0)
+                paddedLength += (uint)(align -(paddedLength % align));
+            if (lpData != IntPtr.Zero && dwBufferLength < paddedLength)
             {
                 Memory.LocalFree(lpData);
                 lpData = IntPtr.Zero;
             }
-            dwBufferLength = surplus;
+            dwBufferLength = paddedLength;
             byte[] b = new byte[readLength];
             rdr.Read(b, 0, b.Length);
             if (lpData == IntPtr.Zero)
-                lpData = Memory.LocalAlloc(0, surplus);
+                lpData = Memory.LocalAlloc(0, paddedLength);
 
             if (lpData == IntPtr.Zero) 
                 return MMSYSERR.NOMEM;
