@@ -21,21 +21,21 @@ namespace wolfpuff {
 
         public int DisplayedMeatEarned {
             get {
-                    int num = 0;
+                    int total = 0;
                     foreach (Level level in levels_) {
-                        num += level.DisplayedMeatEarned;
+                        total += level.DisplayedMeatEarned;
                     }
-                    return num;
+                    return total;
             }
         }
 
         public int MeatEarned {
             get {
-               int num = 0;
+               int total = 0;
                 foreach( Level level in levels_ ){
-                    num += level.MeatEarned;
+                    total += level.MeatEarned;
                 }
-                return num;
+                return total;
             }
         }
 
