@@ -34,8 +34,8 @@ namespace wolfpuff {
         }
 
         public void SaveAll() {
-            foreach (KeyValuePair<string, DataSet> v in data_) {
-                v.Value.Save();
+            foreach (KeyValuePair<string, DataSet> kvp in data_) {
+                kvp.Value.Save();
             }
         }
     }
