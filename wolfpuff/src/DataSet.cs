@@ -17,11 +17,11 @@ namespace wolfpuff {
 
             if (File.Exists(FileName)) {
                 using (StreamReader reader = new StreamReader(FileName)) {
-                    string str;
+                    string storedLine;
 
-                    while ((str = reader.ReadLine()) != null) {
+                    while ((storedLine = reader.ReadLine()) != null) {
                         try {
-                            string line = isEncrypted ? EncryptionHandler.DecryptString(str, "PASSPHRASE_PLACEHOLDER") : str;
+                            string line = isEncrypted ? EncryptionHandler.DecryptString(storedLine, "PASSPHRASE_PLACEHOLDER") : storedLine;
                             string[] result = line.Split(new char[] { '=' }, 2);
 
                             if (result.Length == 2) {
@@ -45,8 +45,8 @@ namespace wolfpuff {
 
             using (StreamWriter write = new StreamWriter(FileName)) {
                 foreach (KeyValuePair<string, string> kvp in data_) {
-                    string str = kvp.Key + "=" + kvp.Value;
-                    string line = isEncrypted_ ? EncryptionHandler.EncryptString(str, "PASSPHRASE_PLACEHOLDER") : str;
+                    string entry = kvp.Key + "=" + kvp.Value;
+                    string line = isEncrypted_ ? EncryptionHandler.EncryptString(entry, "PASSPHRASE_PLACEHOLDER") : entry;
                     write.WriteLine(line);
                 }
             }
