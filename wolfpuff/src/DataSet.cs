@@ -43,11 +43,11 @@ namespace wolfpuff {
 
         public void Save() {
 
-            using (StreamWriter write = new StreamWriter(FileName)) {
+            using (StreamWriter writer = new StreamWriter(FileName)) {
                 foreach (KeyValuePair<string, string> kvp in data_) {
                     string entry = kvp.Key + "=" + kvp.Value;
                     string line = isEncrypted_ ? EncryptionHandler.EncryptString(entry, "PASSPHRASE_PLACEHOLDER") : entry;
-                    write.WriteLine(line);
+                    writer.WriteLine(line);
                 }
             }
         }
