@@ -94,8 +94,8 @@ namespace wolfpuff {
 
                 g_hMutex = CreateMutex(IntPtr.Zero, true, "Huff&Puff");
 
-                long i = Marshal.GetLastWin32Error();
-                if ((long)i != 183) //error 183: already exists. The CreateMutex API actual returns the handle of that already available mutex (if in case the mutex exists as a kernel object)                 
+                long lastError = Marshal.GetLastWin32Error();
+                if (lastError != 183) //error 183: already exists. The CreateMutex API actual returns the handle of that already available mutex (if in case the mutex exists as a kernel object)                 
                 {
                     var form = new FormBase(WolfGameApplication.Instance, true, 800, 480);
                     form.Text = "Huff and Puff Lite";
