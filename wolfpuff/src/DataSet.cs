@@ -17,11 +17,11 @@ namespace wolfpuff {
 
             if (File.Exists(FileName)) {
                 using (StreamReader reader = new StreamReader(FileName)) {
-                    string str;
+                    string storedLine;
 
-                    while ((str = reader.ReadLine()) != null) {
+                    while ((storedLine = reader.ReadLine()) != null) {
                         try {
-                            string line = isEncrypted ? EncryptionHandler.DecryptString(str, "PASSPHRASE_PLACEHOLDER") : str;
+                            string line = isEncrypted ? EncryptionHandler.DecryptString(storedLine, "PASSPHRASE_PLACEHOLDER") : storedLine;
                             string[] result = line.Split(new char[] { '=' }, 2);
 
                             if (result.Length == 2) {
@@ -43,11 +43,11 @@ namespace wolfpuff {
 
         public void Save() {
 
-            using (StreamWriter write = new StreamWriter(FileName)) {
+            using (StreamWriter writer = new StreamWriter(FileName)) {
                 foreach (KeyValuePair<string, string> kvp in data_) {
-                    string str = kvp.Key + "=" + kvp.Value;
-                    string line = isEncrypted_ ? EncryptionHandler.EncryptString(str, "PASSPHRASE_PLACEHOLDER") : str;
-                    write.WriteLine(line);
+                    string entry = kvp.Key + "=" + kvp.Value;
+                    string line = isEncrypted_ ? EncryptionHandler.EncryptString(entry, "PASSPHRASE_PLACEHOLDER") : entry;
+                    writer.WriteLine(line);
                 }
             }
         }

@@ -24,11 +24,11 @@ namespace MSound
 		{
 			if (!mPlayList.ContainsKey(Id))
 			{
-				WavFile tmp = new WavFile();
-				Wave.MMSYSERR e = tmp.Load(Filename);
+				WavFile wavFile = new WavFile();
+				Wave.MMSYSERR e = wavFile.Load(Filename);
 				if (e == Wave.MMSYSERR.NOERROR)
 				{
-					mPlayList.Add(Id, tmp);
+					mPlayList.Add(Id, wavFile);
 				}
 				return e;
 			}
@@ -137,9 +137,9 @@ namespace MSound
 
 		public void          Stop(int Id)     
 		{
-			if (mPlayList.ContainsKey((int)Id))
+			if (mPlayList.ContainsKey(Id))
 			{
-				mPlayList[(int)Id].StopPlaying();
+				mPlayList[Id].StopPlaying();
 			}
 		}
 		
@@ -387,17 +387,17 @@ namespace MSound
 
 			// Starts at WAIT_OBJECT_0 so the first pass plays at once; later passes play only when
 			// the wait reports the event, not on a timeout.
-			Int32 uiRet = 0;
+			Int32 waitResult = WAIT_OBJECT_0;
 			mThreadExitEvent.Reset();
 
 			while (mbPlaying)
 			{
-				if (uiRet == WAIT_OBJECT_0)
+				if (waitResult == WAIT_OBJECT_0)
 				{
 					SndPlayAsync(mSound, 0);
 				}
 
-				uiRet = WaitForSingleObject(soundEvent, 1000);
+				waitResult = WaitForSingleObject(soundEvent, 1000);
 			}
 			mbPlaying = false;
 			mThreadExitEvent.Set();
