@@ -744,11 +744,11 @@ namespace wolfpuff
 
 			// A new TextureElement is made from the pig texture so that rotating the button
 			// picture does not rotate the shared pig texture.
-			TextureElement tempPig = new TextureElement(selectedPigType.NormalTexture);
-			tempPig.DrawRotated = true;
+			TextureElement pigPicture = new TextureElement(selectedPigType.NormalTexture);
+			pigPicture.DrawRotated = true;
 
 			placePigBtn.RemoveTexture("pic");
-			placePigBtn.AddTexture("pic", tempPig);
+			placePigBtn.AddTexture("pic", pigPicture);
 
 			// Re-applies the current rotation to the new pictures. UpdateUIRotation requires every
 			// placement button to already have a "pic" texture.
